@@ -1,0 +1,28 @@
+namespace Samples
+{
+    using System.Windows;
+    using Microsoft.Practices.Prism.UnityExtensions;
+    using Unity;
+
+    /// <summary>
+    /// Builds the shell and loads the test modules; each module shows itself only when its
+    /// Permissions bit is set.
+    /// </summary>
+    public class Bootstrapper : UnityBootstrapper
+    {
+        protected override DependencyObject CreateShell()
+        {
+            return Container.Resolve<Shell>();
+        }
+
+        protected override void InitializeShell()
+        {
+            Application.Current.MainWindow = (Window)Shell;
+            Application.Current.MainWindow.Show();
+        }
+
+        protected override void ConfigureModuleCatalog()
+        {
+        }
+    }
+}
