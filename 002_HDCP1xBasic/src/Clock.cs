@@ -1,3 +1,5 @@
+using FXLibrary;
+
 namespace HDCP1xBasic
 {
     public class Clock

@@ -9,7 +9,6 @@ using System.IO;
 using System.Reflection;
 
 using FXLibrary;
-using AddKeyLibrary;
 
 namespace HDCP1xBasic {
     public partial class hdcp1xTE_core {

@@ -18,7 +18,7 @@ namespace HDCP1xBasic
             status = FXintf.ReadRipInit(bShortRead);
             if (status != 0)
             {
-                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Combined Read" : "Short Read")));
+                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Short Read" : "Combined Read")));
                 return Error_source_test;
             }
 
@@ -27,7 +27,7 @@ namespace HDCP1xBasic
             status = FXintf.ReadRipDDCStart(bShortRead);
             if (status != 0)
             {
-                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Combined Read" : "Short Read")));
+                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Short Read" : "Combined Read")));
                 return Error_source_test;
             }
             // This reports the time since the previous timed step, then restarts the clock so the
@@ -41,7 +41,7 @@ namespace HDCP1xBasic
             status = FXintf.ReadRipFromFiFo(ref R0_HW);
             if (status != 0)
             {
-                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Combined Read" : "Short Read")));
+                print_result(String.Format("{0,-4}Error[Read R0']: {1} R0' failed! (Refer to 'Ref-2C-9')\r\n", "", (bShortRead != 0 ? "Short Read" : "Combined Read")));
                 return Error_source_test;
             }
 
@@ -355,7 +355,7 @@ namespace HDCP1xBasic
             Sub_RepStopWatch = Stopwatch.StartNew();
             while (true)
             {
-                vpg_disable();
+                vpg_disable(bHDMIMode);
                 hdcp_disable(source);
 
                 wait_ms(source, 500);

@@ -21,7 +21,7 @@ namespace HDCP1xBasic
             // devices that is 15 + 2 + 8 = 25 bytes.
             byte[] m_input = new byte[devCnt * 5 + 2 + 8];
             FXintf.HDCPAuthenticationCal(Km, 0x01, tAn, ref R0, ref tAks, ref M0);
-            for (i = 0; i < reg_dev_cnt * 5; i++)
+            for (i = 0; i < devCnt * 5; i++)
             {
                 m_input[i] = receiverIdList[i];
             }

@@ -544,8 +544,7 @@ namespace HDCP1xBasic
         }
         /// <summary>
         /// Runs the max-devices-exceeded test. The device-exceeded flag is passed to the timing
-        /// check as 1. The config word written here has no bit 23 term, and no KSV bytes are
-        /// loaded.
+        /// check as 1. No KSV bytes are loaded.
         /// </summary>
         private uint sink_1B_05(UInt32 b3BTest = 0)
         {
@@ -567,7 +566,7 @@ namespace HDCP1xBasic
 
             reg_repeater = 1;
             reg_fifo_rdy = 0;
-            FXintf.wregWrite(KsvConfAddr, (reg_casc_exceed << 27) | (reg_depth << 24) | (reg_dev_cnt << 16) | (reg_repeater << 6) | (reg_fifo_rdy << 5));
+            FXintf.wregWrite(KsvConfAddr, (reg_casc_exceed << 27) | (reg_depth << 24) | (reg_dev_exceed << 23) | (reg_dev_cnt << 16) | (reg_repeater << 6) | (reg_fifo_rdy << 5));
 
             UInt32 RepeatCountDown = 0;
 
@@ -651,7 +650,7 @@ namespace HDCP1xBasic
         }
         /// <summary>
         /// Runs the max-cascade-exceeded test with one device at depth 1. The cascade flag is
-        /// passed to the timing check. The config word written here has no bit 27 term.
+        /// passed to the timing check.
         /// </summary>
         private uint sink_1B_06(UInt32 b3BTest = 0)
         {
@@ -665,7 +664,7 @@ namespace HDCP1xBasic
             reg_dev_cnt = 1;
             reg_repeater = 1;
             reg_fifo_rdy = 0;
-            FXintf.wregWrite(KsvConfAddr, (reg_depth << 24) | (reg_dev_exceed << 23) | (reg_dev_cnt << 16) | (reg_repeater << 6) | (reg_fifo_rdy << 5));
+            FXintf.wregWrite(KsvConfAddr, (reg_casc_exceed << 27) | (reg_depth << 24) | (reg_dev_exceed << 23) | (reg_dev_cnt << 16) | (reg_repeater << 6) | (reg_fifo_rdy << 5));
             for (i = 0; i < (reg_dev_cnt * 5); i++)
             {
                 reg_blk_mem_ksv_addr = i;

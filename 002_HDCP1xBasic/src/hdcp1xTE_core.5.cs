@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Linq;
 using System.Diagnostics;
 using System.IO;
+using FXLibrary;
 
 namespace HDCP1xBasic
 {

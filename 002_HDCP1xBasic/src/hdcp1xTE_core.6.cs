@@ -282,7 +282,7 @@ namespace HDCP1xBasic {
             hdmi_disconnected(sink);
             print_log(">> TE has de-asserted HPD\r\n");
 
-            trig_ddc(sink);
+            trig_ddc(sink, 0);
 
             // --------------------------------------------------
             //   selection TE or repeater
@@ -395,7 +395,7 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, "")); // 01/06/2014 show
             }
-            trig_ddc(sink);
+            trig_ddc(sink, 0);
             print_error(error);
             return error;
         }
@@ -616,7 +616,7 @@ namespace HDCP1xBasic {
         //  check hdmi hdcp enable
         //------------------------
         public unsafe UInt32 check_hdcp_enable(devstruct dev, int min_time = 200, int max_time = 250) {
-            start_time = get_time_ms(dev, REAL_TIME_ADDR);
+            double start_time = get_time_ms(dev, REAL_TIME_ADDR);
             // With max_time 0, the call fails at once unless encryption is already on.
             while (((FXintf.wregRead(dev.regbase + S_RADDR) >> (int)SR_HDCP_ENCRYPT_EN) & 0x1) == 0) {
                 if (max_time != 0) {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using HDTxEQAPI;
 
 namespace HDCP1xBasic
 {

@@ -1497,7 +1497,7 @@ namespace Modules.Repeater14
                         ret = 0;
                         g_SourceError = 0;
                         SourceTE_core.SetLogRealTime(false);
-                        SourceTE_core.checkReceiverId_List = true;
+                        SourceTE_core.set_checkReceiverId_List(true);
                         SourceTE_core.configure_run(0);
 
                         // The value comes from UpItemsInter, which the constructor leaves at 0 for
@@ -1521,7 +1521,7 @@ namespace Modules.Repeater14
                                 {
                                     // The sink instrument's OTP value is copied to the source core
                                     // before every function call.
-                                    SourceTE_core.sink_otp = SinkTE_core.sink_otp;
+                                    SourceTE_core.set_sink_otp(SinkTE_core.get_sink_otp());
                                 }
 
                                 // The user-HPD step calls no instrument function. It opens a modal
