@@ -136,42 +136,42 @@ namespace Modules.Transmitter14
             idx++;
             // Handlers are paired with test items by array position, not by name: idx walks
             // InitTestItems in order and each bare idx++ passes over a row that gets no handler.
-            // For example, the first skip passes index 0, so index 1 ("1A-01") gets setHdmiMode,
+            // For example, the first skip passes index 0, so index 1 ("1A-01") gets sink_1A_01,
             // and the next skip passes index 2 ("1A-02"). Inserting, removing or reordering a row
             // in InitTestItems shifts every later pairing.
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.setHdmiMode, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_01, OTP = "0"}};
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.hdcpCapable, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.EESS_UpStrm01, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.EESS_UpStrm02, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_02a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_02b, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_02c, OTP = "0"}};
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.EESS_UpStrm03, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.Typical_HDCP_Msg_Flow_and_readTestPattern, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDMI_HDCP, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDCP, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDCP_PreAuth, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ReadPortAccess, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_03a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_03b, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_03c, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_04, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_05, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_06, OTP = "0"}};
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.WriteBksv_readNonWaitInterrupt, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.register_Link_Check, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.verify_ri_linkIntegrity, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.register_Link_Check_Mismatch, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_07, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_07a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_08, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1A_09, OTP = "0"}};
             // Two consecutive skips pass over both the "1B Downstream With Repeater" group row and
             // the "1B-01" parent row.
             idx++;
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.register_Link_Check_NonMatch, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.checkSRMvalidation, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_01a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_01b, OTP = "0"}};
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.DVI_with_HDCP, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.Repeater, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.DEVCOUNT_0, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.DEVCOUNT_1, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_02a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_02b, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_02c, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_03, OTP = "0"}};
             idx++;
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDCP_PreAuth_Repeater, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.UpStrmWithRepeater, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDCP_PreAuth_Repeater_DEVCOUNT0, OTP = "0"}};
-            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.ToggleHDCP_PreAuth_Repeater_DEVCOUNT1, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_04a, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_04b, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_05, OTP = "0"}};
+            ItemFunc[InitTestItems[idx++].ItemName] = new ItemsFunc[]{ new ItemsFunc{ Dir = "tx", Func_Indx = SinkFunc_Indx.sink_1B_06, OTP = "0"}};
         }
 
         /// <summary>
@@ -753,7 +753,7 @@ namespace Modules.Transmitter14
                 TE_core.SetHpd(0);
                 TE_core.release();
 
-                report.SaveReport(TE_core, TE_core.GetLogPath() + "\\" + rptfile, "HDCP1x_Report.html");
+                if (g_IsGenerateReport) report.SaveReport(TE_core, TE_core.GetLogPath() + "\\" + rptfile, "HDCP1x_Report.html");
 
                 g_otp = otp;
 
