@@ -1,4 +1,8 @@
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
 	/// <summary>
 	/// Function indexes of Repeater, the function indexes for table 4-4 

@@ -1,4 +1,8 @@
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
     /// <summary>
     /// The interface types of the devices 

@@ -9,9 +9,15 @@ using System.IO;
 using System.Reflection;
 
 using FXLibrary;
+using HDCP1xBasic;
 
+#if HDCP2X
+namespace HDCP2xBasic {
+    public partial class hdcp2xTE_core {
+#else
 namespace HDCP1xBasic {
     public partial class hdcp1xTE_core {
+#endif
 
         /// <summary>
         /// For "tx" this drives the connect state at once and always returns 0. For "rx" it waits

@@ -4,11 +4,21 @@ using System.Linq;
 using System.Diagnostics;
 using System.IO;
 using FXLibrary;
+using HDCP1xBasic;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
+#if HDCP2X
+    public partial class hdcp2xTE_core
+#else
     public partial class hdcp1xTE_core
+#endif
     {
+#if !HDCP2X
         public uint TE_CallRepeaterSinkFunc(uint funcIndx, string excel_file_name, uint otp_num = 0, uint init_call = 1)
         {
             uint res = 0;
@@ -28,13 +38,13 @@ namespace HDCP1xBasic
                 #region Source 1B: Repeater Authentication through RepeaterAuth_Send_Ack
                 // The first argument is g_max_ksv - 1 and the second is the same value capped at
                 // 6. With g_max_ksv = 10 this gives 9 and 6; with g_max_ksv = 5 it gives 4 and 4.
-                case 5: return sink_1B_01(g_max_ksv - 1, (g_max_ksv - 1) > 6 ? 6 : g_max_ksv - 1);
-                case 6: return sink_1B_01(0, 0);
-                case 7: return sink_1B_03();
-                case 8: return sink_1B_04(g_max_ksv - 1, (g_max_ksv - 1) > 6 ? 6 : g_max_ksv - 1);
-                case 9: return sink_1B_04(0, 0);
-                case 10: return sink_1B_05();
-                case 11: return sink_1B_06();
+                case 5: return sink_1B_01(g_max_ksv - 1, (g_max_ksv - 1) > 6 ? 6 : g_max_ksv - 1, true, 1);
+                case 6: return sink_1B_01(0, 0, true, 1);
+                case 7: return sink_1B_03(1, 1);
+                case 8: return sink_1B_04(g_max_ksv - 1, (g_max_ksv - 1) > 6 ? 6 : g_max_ksv - 1, 1);
+                case 9: return sink_1B_04(0, 0, 1);
+                case 10: return sink_1B_05(1);
+                case 11: return sink_1B_06(1);
                 #endregion
                 #region Sink 1C: uttSink_3C_II_01
                 case 12:
@@ -273,12 +283,19 @@ namespace HDCP1xBasic
                     res = side_rx_info_set(excel_file_name, otp_num, init_call);
                     break;
                 #endregion
-                // Any index outside 0 to 44 returns 1 without running a test.
+                case 45: return reset_side_rx_cr();
+                case 46: return run_sink_repeater(excel_file_name, otp_num);
+                case 47: return side_rx_done();
+                case 48: return sink_hdmi_disconnected();
+                case 49: return set_side_rx_ready();
+                case 50: return sink_begin_test(otp_num);
+                // Any index outside 0 to 50 returns 1 without running a test.
                 default: res = 1; break;
             }
 
             return res;
         }
+#endif
         #region Config
         public void tx_configure(string device)
         {
@@ -324,6 +341,7 @@ namespace HDCP1xBasic
             }
         }
         #endregion
+#if !HDCP2X
         #region TE check
         public void TE_check(uint core_check = 0)
         {
@@ -334,6 +352,7 @@ namespace HDCP1xBasic
             check(core_check);
         }
         #endregion
+#endif
 
         public uint set_base_addr(FX2intf FXintf, uint regbase, ref devstruct dev)
         {
@@ -344,6 +363,7 @@ namespace HDCP1xBasic
             dev.CAU = new hdcp2xCAU(dev.ahb_sel, 0, FXintf, this);
             return 0;
         }
+#if !HDCP2X
         public uint init(string excel_file_name)
         {
             if (g_verbose != 0)
@@ -626,5 +646,6 @@ namespace HDCP1xBasic
             return 0;
         }
 
+#endif
     }
 }

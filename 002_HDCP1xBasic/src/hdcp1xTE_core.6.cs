@@ -8,8 +8,14 @@ using System.Threading;
 using System.Security.Cryptography;
 
 
+#if HDCP2X
+namespace HDCP2xBasic {
+    public partial class hdcp2xTE_core {
+#else
 namespace HDCP1xBasic {
     public partial class hdcp1xTE_core {
+#endif
+#if !HDCP2X
         #region enable/disable/assert/reset
         //----------------------
         //   assert reset side_rx i.e. quad primitive
@@ -400,6 +406,7 @@ namespace HDCP1xBasic {
             return error;
         }
         #endregion
+#endif
         //----------------------
         //    HDMI connect & disconnect
         //----------------------
@@ -433,7 +440,9 @@ namespace HDCP1xBasic {
             }
             // This runs on every call, even when already connected, so TE_Status and all captured
             // times and values are zeroed each time.
+#if !HDCP2X
             sink_parameter_init();
+#endif
             return 0;
         }
 

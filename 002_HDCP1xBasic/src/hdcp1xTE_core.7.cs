@@ -4,9 +4,17 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
+#if HDCP2X
+    public partial class hdcp2xTE_core
+#else
     public partial class hdcp1xTE_core
+#endif
     {
         /**
           *  @Enum        msg_indx

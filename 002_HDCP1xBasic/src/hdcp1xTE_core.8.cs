@@ -437,18 +437,5 @@ namespace HDCP1xBasic
             return 0;
         }
         #endregion
-
-        #region sink tests of the repeater down side (bodies written by a later task)
-        uint sink_1A_01(bool check_timing = true, uint b3BTest = 0, uint b3CTest = 0) { throw new NotImplementedException("sink_1A_01"); }
-        uint sink_1A_04() { throw new NotImplementedException("sink_1A_04"); }
-        uint sink_1A_05() { throw new NotImplementedException("sink_1A_05"); }
-        uint sink_1A_06() { throw new NotImplementedException("sink_1A_06"); }
-        uint sink_1A_09() { throw new NotImplementedException("sink_1A_09"); }
-        uint sink_3C_II_01_test() { throw new NotImplementedException("sink_3C_II_01_test"); }
-        uint sink_3C_II_02_test() { throw new NotImplementedException("sink_3C_II_02_test"); }
-        uint sink_3C_II_03_test() { throw new NotImplementedException("sink_3C_II_03_test"); }
-        uint sink_3C_II_04_test(uint dev_cnt, uint depth, bool check_timing) { throw new NotImplementedException("sink_3C_II_04_test"); }
-        uint sink_3C_II_05_test(uint dev_cnt, uint depth, bool check_timing, bool b3CTest, uint max_devs_exceeded, uint max_cascade_exceeded, bool bad_vp, uint stop_ddc_addr) { throw new NotImplementedException("sink_3C_II_05_test"); }
-        #endregion
     }
 }

@@ -4,14 +4,23 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Controls;
 using FXLibrary;
+using HDCP1xBasic;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
     /// <summary>
     /// State of one TE core: the board, its engines, the settings the modules set, the sink
     /// capture record, the source authentication state and the log.
     /// </summary>
+#if HDCP2X
+    public partial class hdcp2xTE_core
+#else
     public partial class hdcp1xTE_core
+#endif
     {
         // Board, engines, clock, log window (set by hdcp1xTE_init)
         public FX2intf FXintf;
@@ -24,7 +33,11 @@ namespace HDCP1xBasic
         // Settings
         string g_mode = "sink";
         string g_DEVICE = "HDMI";
+#if HDCP2X
+        public string g_VERSION = "2.2";
+#else
         string g_VERSION = "1.4";
+#endif
         uint g_verbose = 0, g_init_verbose = 0, g_config_verbose = 0, g_interim_verbose = 0;
         uint g_time_out = 20000;            // ms
         uint g_test_wait_time = 0;          // ms

@@ -609,7 +609,7 @@ namespace Modules.Receiver
 
                                     // The trigger capture is set up before the sequence starts, so
                                     // the dump below covers every message exchanged.
-                                    TE_core.configure("");
+                                    TE_core.re_init();
                                     TE_core.msg_trig_init(TE_core.get_dev("source"));
 
                                     TE_core.configure_run("", 0);

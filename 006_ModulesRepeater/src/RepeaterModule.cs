@@ -342,7 +342,7 @@ namespace Modules.Repeater
                         SourceTE_core.SetLogRealTime(false);
                         SourceTE_core.re_init();
                         SourceTE_core.msg_trig_init(SourceTE_core.get_dev("source"));
-                        SourceTE_core.checkReceiverId_List = true;
+                        SourceTE_core.set_checkReceiverId_List(true);
 
                         SourceTE_core.configure_run("", 0);
 
@@ -362,7 +362,7 @@ namespace Modules.Repeater
                                 {
                                     if (SinkTE_core != null)
                                     {
-                                        SourceTE_core.sink_otp = SinkTE_core.sink_otp;
+                                        SourceTE_core.set_sink_otp(SinkTE_core.get_sink_otp());
                                     }
                                 }
                                 error = SourceTE_core.TE_CallSourceFunc((uint)UpItemFunc[InitTestItems[i].ItemName][k].Func_Indx,

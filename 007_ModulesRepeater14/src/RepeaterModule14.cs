@@ -13,6 +13,7 @@ using Infrastructure.Extensions;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Unity;
 using Microsoft.Win32;
+using Modules.Transmitter14;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using MessageBoxResult = System.Windows.MessageBoxResult;
@@ -37,8 +38,8 @@ namespace Modules.Repeater14
             }
 
             myKey.Close();
-            // Without bit 0x400 the function tables stay empty, so both runners skip every item.
-            if ((Permissions & 0x00000400) == 0)
+            // Without bit 0x200 the function tables stay empty, so both runners skip every item.
+            if ((Permissions & 0x00000200) == 0)
             {
                 return;
             }
@@ -64,7 +65,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3A_01,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3A_01,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -73,7 +74,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3A_01,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3A_01,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -84,7 +85,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3A_02,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3A_02,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -93,7 +94,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3A_02,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3A_02,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -104,7 +105,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3A_03,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3A_03,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -113,7 +114,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3A_03,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3A_03,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -124,7 +125,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3A_04,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3A_04,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -133,7 +134,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3A_04,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3A_04,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -144,7 +145,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3A_05,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3A_05,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -153,7 +154,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3A_05,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3A_05,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -168,7 +169,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_01a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_01a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -177,7 +178,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_01a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_01a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -188,7 +189,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_01b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_01b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -197,7 +198,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_01b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_01b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -208,7 +209,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_02,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_02,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -217,7 +218,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_02,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_02,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -230,7 +231,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_03a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_03a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -239,7 +240,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_03a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_03a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -250,7 +251,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_03b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_03b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -259,7 +260,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_03b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_03b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -270,7 +271,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_04,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_04,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -279,7 +280,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_04,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_04,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -290,7 +291,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3B_05,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3B_05,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -299,7 +300,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3B_05,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3B_05,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -315,7 +316,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -324,7 +325,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -335,7 +336,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -344,7 +345,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -355,7 +356,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01c,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01c,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -364,7 +365,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01c,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01c,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -375,7 +376,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01d,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01d,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -384,7 +385,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01d,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01d,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -395,7 +396,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01e,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01e,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -404,7 +405,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01e,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01e,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -415,7 +416,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_01f,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_01f,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -424,7 +425,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_01f,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_01f,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -437,19 +438,19 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_02,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_02,
                                                                        TimeOut = 10000
                                                                    },
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_User_HPD,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_MsgBox,
                                                                        TimeOut = 10000
                                                                    },
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_HPD_ReAuth,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_02_hpd,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -458,7 +459,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_02,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_02,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -469,7 +470,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_03,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_03,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -477,7 +478,7 @@ namespace Modules.Repeater14
                                                            {
                                                                new DownItemsFunc { 
                                                                    Dir = "rx",
-                                                                   Func_Indx = Repeater_DownFunc_Indx.E_F_3C_03,
+                                                                   Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_03,
                                                                    OTP = "0"
                                                                }
                                                            };
@@ -488,7 +489,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_04,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_04,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -497,7 +498,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_04,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_04,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -508,7 +509,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_05,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_05,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -517,7 +518,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_05,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_05,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -528,7 +529,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_06,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_06,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -537,7 +538,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_06,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_06,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -548,7 +549,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_07,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_I_07,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -557,7 +558,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_07,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_I_07,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -571,7 +572,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -580,7 +581,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -591,7 +592,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -600,7 +601,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -611,7 +612,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01c,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01c,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -620,7 +621,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01c,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01c,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -631,7 +632,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01d,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01d,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -640,7 +641,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01d,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01d,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -651,7 +652,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01e,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01e,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -660,7 +661,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01e,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01e,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -671,7 +672,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_01f,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_01f,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -680,7 +681,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_01f,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_01f,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -693,7 +694,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_02a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_02a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -702,7 +703,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_02a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_02a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -713,7 +714,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_02b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_02b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -722,7 +723,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_02b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_02b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -733,7 +734,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_02c,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_02c,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -742,7 +743,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_02c,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_02c,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -755,7 +756,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_03a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_03a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -764,7 +765,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_03a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_03a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -775,7 +776,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_03b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_03b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -784,7 +785,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_03b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_03b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -795,7 +796,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_03c,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_03c,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -804,7 +805,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_03c,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_03c,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -817,7 +818,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_04a,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_04a,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -826,7 +827,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_04a,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_04a,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -837,7 +838,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_04b,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_04b,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -846,7 +847,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_04b,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_04b,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -857,7 +858,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_04c,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_04c,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -866,7 +867,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_04c,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_04c,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -877,7 +878,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_05,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_05,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -886,7 +887,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_05,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_05,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -897,7 +898,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_06,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_06,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -906,7 +907,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_06,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_06,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -917,7 +918,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_07,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_07,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -926,7 +927,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_07,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_07,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -937,7 +938,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_08,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_08,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -946,7 +947,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_08,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_08,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -957,7 +958,7 @@ namespace Modules.Repeater14
                                                                new UpItemsFunc
                                                                    {
                                                                        Dir = "tx",
-                                                                       Func_Indx = Repeater_UpFunc_Indx.E_F_3C_II_09,
+                                                                       Func_Indx = Repeater_UpFunc_Indx.RepUp_3C_II_09,
                                                                        TimeOut = 10000
                                                                    }
                                                            };
@@ -966,7 +967,7 @@ namespace Modules.Repeater14
                                                                new DownItemsFunc
                                                                    {
                                                                        Dir = "rx",
-                                                                       Func_Indx = Repeater_DownFunc_Indx.E_F_3C_II_09,
+                                                                       Func_Indx = Repeater_DownFunc_Indx.RepDown_3C_II_09,
                                                                        OTP = "0"
                                                                    }
                                                            };
@@ -1528,7 +1529,7 @@ namespace Modules.Repeater14
                                 // prompt on the UI thread, and that prompt blocks this thread
                                 // until it closes. ret keeps the value left by the previous
                                 // function.
-                                if (UpItemFunc[InitTestItems[i].ItemName][funcIndex].Func_Indx == Repeater_UpFunc_Indx.E_F_User_HPD)
+                                if (UpItemFunc[InitTestItems[i].ItemName][funcIndex].Func_Indx == Repeater_UpFunc_Indx.RepUp_MsgBox)
                                 {
                                     if (Thread.CurrentThread != ((RichTextBox)Log_ExtWin).Dispatcher.Thread)
                                     {
@@ -1835,7 +1836,7 @@ namespace Modules.Repeater14
                             // next trial does not start with stale error bits.
                             if (error > 0)
                             {
-                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.E_F_ctl_reg_err_sts_clr_RW, "", error_instan, 1);
+                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", error_instan, 1);
                             }
 
                             SinkTE_core.SetLogRealTime(false);
@@ -1900,8 +1901,8 @@ namespace Modules.Repeater14
                                                     if (SinkTE_core.GetCheckingVideo() && error == 0 && g_SourceError == 0)
                                                         res = 1;
 
-                                                    Modules.Repeater14.Views.ResultChkDialog resdlg =
-                                                            new Modules.Repeater14.Views.ResultChkDialog(res == 1?true:false, 
+                                                    Modules.Transmitter14.Views.ResultChkDialog resdlg =
+                                                            new Modules.Transmitter14.Views.ResultChkDialog(res == 1?true:false, 
                                                         InitTestItems[i].ItemName, 
                                                         (SinkTE_core.GetCheckingVideo() && error == 0) ? g_TimerCount*10 : g_TimerCount,
                                                         bDefaultVideoType);
@@ -1910,7 +1911,7 @@ namespace Modules.Repeater14
                                                     // SetVideoStatus. g_OutVideoType is therefore only
                                                     // current after ShowDialog returns, and the check
                                                     // below depends on that order.
-                                                    resdlg.OnVideoCheckEvent += new Modules.Repeater14.Views.ResultChkDialog.VideoCheckEvent(SetVideoStatus);
+                                                    resdlg.OnVideoCheckEvent += new Modules.Transmitter14.Views.ResultChkDialog.VideoCheckEvent(SetVideoStatus);
                                                     dlgresult = resdlg.ShowDialog();
                                                 }));
                             }
@@ -2041,7 +2042,7 @@ namespace Modules.Repeater14
 
             // Both instruments are released before the report is written. The report goes to
             // Report_<company>_<model> under the sink's log path.
-            report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + reportFolderName, "HDCP1x_Report.html");
+            if (g_IsGenerateReport) report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + reportFolderName, "HDCP1x_Report.html");
 
             g_otp = error_instan;
             SetStatusText("All tests are finished");
