@@ -1,12 +1,13 @@
 using System;
 using HDCP1xBasic;
+using Infrastructure.Controls;
 
 namespace Modules.Transmitter14
 {
     /// <summary>
     /// One row of the test tree (as Modules.Repeater.TestItems, with the members this module uses).
     /// </summary>
-    public class TestItems
+    public class TestItems : ITestItem
     {
         /// <summary>
         /// Nullable so a tri-state check box can hold an indeterminate state on a group row.

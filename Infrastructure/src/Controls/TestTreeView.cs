@@ -5,31 +5,47 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-namespace Modules.Transmitter14.Views
+namespace Infrastructure.Controls
 {
     /// <summary>
-    /// The module's tree (as Modules.Transmitter's NavigationView): the test items with tri-state
-    /// check boxes and result icons.
+    /// A test item of a module's tree.
     /// </summary>
-    public partial class NavigationView : TreeViewItem
+    public interface ITestItem
+    {
+        bool? IsSelected { get; set; }
+        int ID { get; }
+        string ItemName { get; }
+        string ItemDesc { get; }
+    }
+
+    /// <summary>
+    /// The root of a module's test tree (as Modules.Transmitter's NavigationView): the test items
+    /// with tri-state check boxes and result icons. Each module's NavigationView derives from it.
+    /// </summary>
+    public abstract class TestTreeView : TreeViewItem
     {
         /// <summary>
         /// Test Structure
         /// </summary>
-        static public TestItems[] pModule = TransmitterModule14.GetTestItems();
+        ITestItem[] pModule;
         TreeViewItem[] tvItm;
-        static public CheckBox[] chkbox;
-        static public Image[] img;
+        CheckBox[] chkbox;
+        Image[] img;
         /// <summary>
         /// result Bitmap array: 0 neutral (also Not Judged), 1 pass, 2 fail
         /// </summary>
-        static public BitmapImage[] bitmap = null;
+        BitmapImage[] bitmap = null;
+        string rootText;
 
-        public NavigationView()
+        protected TestTreeView(string rootText, ITestItem[] items, Type homeView)
         {
             // The whole tree is built from the flat array. Parents must come before their
             // children, because each item is attached to the most recent item one level up.
-            InitializeComponent();
+            this.rootText = rootText;
+            pModule = items;
+            Header = rootText;
+            Selected += RootRoutedSelectedEventHandler;
+            Expanded += RootOnExpanded;
             if (pModule.Length > 0)
             {
                 tvItm = new TreeViewItem[pModule.Length];
@@ -58,7 +74,7 @@ namespace Modules.Transmitter14.Views
 
                     img[i] = new Image();
                     img[i].Source = bitmap[0];
-                    // Icons stay hidden until SetResult reports a result for the item.
+                    // Icons stay hidden until ShowResult reports a result for the item.
                     img[i].Visibility = System.Windows.Visibility.Hidden;
                     dkpanel.Children.Add(img[i]);
                     dkpanel.Children.Add(chkbox[i]);
@@ -66,7 +82,7 @@ namespace Modules.Transmitter14.Views
 
                     tvItm[i].Header = dkpanel;
                     // The Tag records the view type that is tied to this item.
-                    tvItm[i].Tag = typeof(Modules.Transmitter14.Views.HomeView);
+                    tvItm[i].Tag = homeView;
                     tvItm[i].Selected += new RoutedEventHandler(RoutedSelectedEventHandler);
                     tvItm[i].Expanded += new RoutedEventHandler(OnExpanded);
 
@@ -99,9 +115,9 @@ namespace Modules.Transmitter14.Views
                         // Selected bubbles up to the root; this keeps the root handler from
                         // replacing the item's description.
                         RootSelectEn = false;
-                        TransmitterModule14.SetFocusItem(i);
+                        SetFocusItem(i);
 
-                        RichTextBox richText = (TransmitterModule14.GetControlHandler() as RichTextBox);
+                        RichTextBox richText = (GetControlHandler() as RichTextBox);
                         if (richText != null)
                         {
                             richText.Document.Blocks.Clear();
@@ -118,12 +134,12 @@ namespace Modules.Transmitter14.Views
             if (RootSelectEn)
             {
                 // -1 tells the module that the root, not a test item, has focus.
-                TransmitterModule14.SetFocusItem(-1);
-                RichTextBox richText = (TransmitterModule14.GetControlHandler() as RichTextBox);
+                SetFocusItem(-1);
+                RichTextBox richText = (GetControlHandler() as RichTextBox);
                 if (richText != null)
                 {
                     richText.Document.Blocks.Clear();
-                    richText.AppendText("Transmitter Test");
+                    richText.AppendText(rootText);
                 }
             }
             else
@@ -132,8 +148,8 @@ namespace Modules.Transmitter14.Views
             }
         }
 
-        static private bool RootSelectEn = true;
-        static private bool RootExpandEn = true;
+        private bool RootSelectEn = true;
+        private bool RootExpandEn = true;
 
         void OnExpanded(object sender, RoutedEventArgs e)
         {
@@ -156,16 +172,15 @@ namespace Modules.Transmitter14.Views
             }
         }
 
-        public void RunTest()
-        {
-            HomeView.StartTestClick();
-        }
+        protected abstract void SetFocusItem(int index);
+
+        protected abstract object GetControlHandler();
 
         /// <summary>
         /// Set the item's icon: true pass (green), false fail (red), null none (light gray);
         /// bNotJudged shows the neutral icon with an orange border.
         /// </summary>
-        public static void SetResult(int ItmIndx, bool? bStatus, bool bNotJudged)
+        public void ShowResult(int ItmIndx, bool? bStatus, bool bNotJudged)
         {
             Action set = delegate()
             {
@@ -197,7 +212,7 @@ namespace Modules.Transmitter14.Views
                     }
                 }
             };
-            // Invoke is synchronous, so the icon has already changed when SetResult returns to a
+            // Invoke is synchronous, so the icon has already changed when ShowResult returns to a
             // worker thread.
             if (Thread.CurrentThread != img[ItmIndx].Dispatcher.Thread)
                 img[ItmIndx].Dispatcher.Invoke(set);
