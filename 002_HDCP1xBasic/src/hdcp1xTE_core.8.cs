@@ -104,6 +104,8 @@ namespace HDCP1xBasic
         public void Set_HPD_time(uint hpd_time) { g_HPD_time = hpd_time; }
         public void Set_Monitor_Pattern(uint pattern) { g_Monitor_Pattern = pattern; }
         public void Set_Cp_Edid_Hpd(uint cp_edid_hpd) { g_cp_edid_hpd = cp_edid_hpd; }
+        public void Set_Sink_1_1_Feature_Supported(uint supported) { g_sink_1_1_feature_supported = supported; }
+        public void Set_Sink_Manual_HPD_Supported(uint supported) { g_sink_manual_hpd_supported = supported; }
         #endregion
 
         #region TE check / clock

@@ -32,10 +32,11 @@ namespace Database
             { "TE_3C12_CASCADE_DEPTH", "1" }, { "TE_3C12_DEVICE_COUNT", "1" }, { "TE_3C18_DEVICE_COUNT", "31" }, { "TE_3C19_CASCADE_DEPTH", "4" },
             { "OneXRepeat_Times", "1" }, { "OneXTimerCount", "60" }, { "OneXmax_ksv", "127" }, { "OneXauthe_count", "1" },
             { "OneXHPD_time", "100" }, { "OneXmonitor_pattern", "0" }, { "OneXcp_edid_hpd", "0" }, { "GenerateReport", "1" },
+            { "OneXsink_1_1_feature_supported", "0" }, { "OneXsink_manual_hpd_supported", "0" },
         };
 
         // The settings each HomeView shows, in its order: GetSettingsInfo(1) Transmitter, (2) Receiver,
-        // (3) Repeater; the 1.x set lists its own.
+        // (3) Repeater; the 1.x set lists its own, the repeater's with two more.
         private static readonly string[] TransmitterInfo = { "TE_VERSION", "SW_VERSION", "DEVICE", "VERSION", "Repeat_Times", "TimerCount",
             "UseTestKey", "HPD_time", "HPD_time_CTS", "Not_stop_hdcp_disable_error", "HDCP_EN_CLR", "H_timeout_11T2", "H_timeout_11T3",
             "L_timeout_13T2", "V_timeout_02T2", "M_timeout_10T2", "AKE_init_receive_time", "AKE_Stored_km_receive_time",
@@ -57,6 +58,7 @@ namespace Database
             "TE_3C19_CASCADE_DEPTH" };
         private static readonly string[] OneXInfo = { "TE_VERSION", "SW_VERSION", "DEVICE", "OneXRepeat_Times", "OneXTimerCount", "verbose",
             "interim_verbose", "OneXmax_ksv", "OneXauthe_count", "OneXHPD_time", "OneXmonitor_pattern", "OneXcp_edid_hpd" };
+        private static readonly string[] OneXRepeaterInfo = OneXInfo.Concat(new[] { "OneXsink_1_1_feature_supported", "OneXsink_manual_hpd_supported" }).ToArray();
 
         private uint set;
         private Dictionary<string, string> values;
@@ -100,11 +102,11 @@ namespace Database
 
         /// <summary>
         /// The settings summary printed at the top of each log: one "name = value" line per setting of
-        /// the calling module (kind 1 Transmitter, 2 Receiver, 3 Repeater; the 1.x set has one list).
+        /// the calling module (kind 1 Transmitter, 2 Receiver, 3 Repeater; the 1.x set has one list, and one more for the repeater).
         /// </summary>
         public string GetSettingsInfo(int kind)
         {
-            string[] names = set == 1 ? OneXInfo : kind == 2 ? ReceiverInfo : kind == 3 ? RepeaterInfo : TransmitterInfo;
+            string[] names = set == 1 ? (kind == 3 ? OneXRepeaterInfo : OneXInfo) : kind == 2 ? ReceiverInfo : kind == 3 ? RepeaterInfo : TransmitterInfo;
             return "================Settings================\r\n"
                 + string.Join("\r\n", names.Select(n => n + " = " + (n == "SW_VERSION" ? SW_VERSION : values[n])));
         }
@@ -165,5 +167,7 @@ namespace Database
         public uint OneXHPD_time { get { return Get(); } set { Set(value.ToString()); } }
         public uint OneXmonitor_pattern { get { return Get(); } set { Set(value.ToString()); } }
         public uint OneXcp_edid_hpd { get { return Get(); } set { Set(value.ToString()); } }
+        public uint OneXsink_1_1_feature_supported { get { return Get(); } set { Set(value.ToString()); } }
+        public uint OneXsink_manual_hpd_supported { get { return Get(); } set { Set(value.ToString()); } }
     }
 }
