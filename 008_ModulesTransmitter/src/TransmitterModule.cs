@@ -706,7 +706,7 @@ namespace Modules.Transmitter
             TE_core.release();
             // The report goes to the "Report_" directory alongside the "Log_" directory used for
             // the per-iteration logs.
-            report.SaveReport(TE_core, TE_core.GetLogPath() + @"\" + ReportDir, "HDCP2x_Report.html");
+            if (g_IsGenerateReport) report.SaveReport(TE_core, TE_core.GetLogPath() + @"\" + ReportDir, "HDCP2x_Report.html");
             // The OTP value of the last function called is kept in g_otp and carries over to the
             // next run.
             g_otp = otp;
