@@ -24,6 +24,7 @@ namespace Samples
         protected override void ConfigureModuleCatalog()
         {
             ModuleCatalog.AddModule(typeof(Modules.Transmitter.TransmitterModule));
+            ModuleCatalog.AddModule(typeof(Modules.Receiver.ReceiverModule));
             ModuleCatalog.AddModule(typeof(Modules.Transmitter14.TransmitterModule14));
             ModuleCatalog.AddModule(typeof(Modules.Repeater14.RepeaterModule14));
         }

@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using Microsoft.Practices.Unity;
 using Microsoft.Practices.Prism.Regions;
 using Infrastructure;
-using Infrastructure.Events;
 using Microsoft.Win32;
 using Infrastructure.Extensions;
 using HTMLReportEngine;
 using System.Data;
 using Modules.Receiver.Views;
+using Modules.Transmitter14;
+using ResultChkDialog = Modules.Transmitter.Views.ResultChkDialog;
 using HDCP2xBasic;
 using System.Windows.Controls;
 using System.Windows;
@@ -742,7 +743,7 @@ namespace Modules.Receiver
                     // Hardware is released before the report is written. The report goes to the
                     // Report_ directory next to the logs.
                     TE_core.release();
-                    report.SaveReport(TE_core, TE_core.GetLogPath() + "\\" + strReportPath, "HDCP2x_Report.html");
+                    if (g_IsGenerateReport) report.SaveReport(TE_core, TE_core.GetLogPath() + "\\" + strReportPath, "HDCP2x_Report.html");
                     SetStatusText("All tests are finished");
                     SetStartButtonStatus(true);
                     break;

@@ -344,10 +344,7 @@ namespace Modules.Receiver.Views
             {
                 get
                 {
-                    // This getter reads from the core instead of writing to it, unlike the other
-                    // getters, and the result is ignored. The shown value always comes from
-                    // _Settings.
-                    if (TE_Core != null) { TE_Core.Get_VERSION(); }
+                    if (TE_Core != null) { TE_Core.Set_VERSION(_Settings.VERSION); }
                     return (_E_HdcpProtocol)_Settings.VERSION;
                 }
                 set
@@ -543,9 +540,7 @@ namespace Modules.Receiver.Views
                     _Settings.LC_Send_L_prime_receive_time = value;
                     if (TE_Core != null) { TE_Core.Set_LC_Send_L_prime_receive_time(value); }
 
-                    // This setter alone refreshes the summary with GetSettingsInfo(1) rather than
-                    // 2.
-                    ReceiverModule.SettingInfo(_Settings.GetSettingsInfo(1));
+                    ReceiverModule.SettingInfo(_Settings.GetSettingsInfo(2));
                     ReceiverModule.SetIsGenerateReport(_Settings.IsGenerateReport());  
                 }
             }
