@@ -25,6 +25,7 @@ namespace Samples
         {
             ModuleCatalog.AddModule(typeof(Modules.Transmitter.TransmitterModule));
             ModuleCatalog.AddModule(typeof(Modules.Receiver.ReceiverModule));
+            ModuleCatalog.AddModule(typeof(Modules.Repeater.RepeaterModule));
             ModuleCatalog.AddModule(typeof(Modules.Transmitter14.TransmitterModule14));
             ModuleCatalog.AddModule(typeof(Modules.Repeater14.RepeaterModule14));
         }

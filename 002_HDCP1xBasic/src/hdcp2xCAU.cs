@@ -62,6 +62,15 @@ namespace HDCP1xBasic
         }
 
         /// <summary>
+        /// HMAC-SHA256 of msg_size bytes at msg_addr with the 32-byte key at key_addr (H' with kd,
+        /// L' with kd XOR rrx); the 32-byte result goes to result_addr.
+        /// </summary>
+        public uint hmac_sha_Irq(uint key_addr, uint msg_addr, uint msg_size, uint result_addr)
+        {
+            return hmac_sha(key_addr, false, result_addr, Read(msg_addr, msg_size));
+        }
+
+        /// <summary>
         /// Copies len bytes from src_addr to dst_addr inside this engine's AHB window.
         /// </summary>
         public uint ahb_copy_Irq(uint src_addr, uint dst_addr, uint len, uint irq = 0)

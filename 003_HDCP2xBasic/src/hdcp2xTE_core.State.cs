@@ -31,6 +31,8 @@ namespace HDCP2xBasic
         public const uint PrvKey_addr = 0x0D00;         // 320 bytes
         public const uint V_ref_addr = 0x0E40;          // 32 bytes
         public const uint M_ref_addr = 0x0E60;          // 32 bytes
+        public const uint Cipher_Ks_addr = 0x0EA0;      // session key and IV the cipher runs on (Set_Ks, Set_Riv)
+        public const uint Cipher_Riv_addr = 0x0EB0;
 
         // Payload size of each message (msg_indx), RepeaterAuth_Send_ReceiverID_List without IDs
         public static readonly uint[] msg_size_name = { 0, 0, 11, 533, 128, 32, 8, 32, 16, 8, 32, 24, 21, 0, 16, 16, 5, 32, 3, 5, 5 };
@@ -63,6 +65,10 @@ namespace HDCP2xBasic
 
         // Protocol state
         byte[] Km = new byte[16], Ks = new byte[16], Riv = new byte[8], Rn = new byte[8], dkey2 = new byte[16], Edkey_Ks = new byte[16];
+        byte[] Rtx = new byte[8], TxCaps = { 0x02, 0x00, 0x00 }, Prev_Rrx = new byte[8];
+        // The source's pairing record of the last receiver that sent AKE_Send_Pairing_Info
+        bool g_Paired;
+        byte[] Paired_RxID = new byte[5], Paired_Km = new byte[16], Paired_Ekh_Km = new byte[16], Paired_m = new byte[16];
         uint Seq_num_V, Seq_num_M, RxInfo_depth, RxInfo_dc, RxInfo_MAX_DEVS_EXCEEDED, RxInfo_MAX_CASCADE_EXCEEDED, RxInfo_PRESENT_HDCP2_0,
             RxInfo_PRESENT_HDCP1_X, RepeaterAuth_Send_Ack_rcv, RepeaterAuth_Stream_Manage_rcv, not_check_RepeaterAuth_Stream_Manage_rcv;
         double start_time, end_time;
@@ -71,10 +77,12 @@ namespace HDCP2xBasic
         // the production and facsimile receiver certificates, private keys, DCP public key and
         // test values, and the receiver IDs of the emulated repeater's downstream devices
         byte[] g_Edid = new byte[128], g_EdidExtHDMI = new byte[128];
-        byte[] certrx0 = new byte[522], certrx1 = new byte[522], privatekey0 = new byte[320], privatekey1 = new byte[320], DCPkpub = new byte[384];
+        // (DCPkpub: n, 384 bytes, then e)
+        byte[] certrx0 = new byte[522], certrx1 = new byte[522], privatekey0 = new byte[320], privatekey1 = new byte[320], DCPkpub = new byte[385];
         byte[] testcertrx0 = new byte[522], testcertrx1 = new byte[522], testprivatekey0 = new byte[320], testprivatekey1 = new byte[320],
-            TestDCPkpub = new byte[384];
+            TestDCPkpub = new byte[385];
         byte[] TestKs0 = new byte[16], TestKs1 = new byte[16], TestRiv0 = new byte[8], TestRiv1 = new byte[8], TestRrx0 = new byte[8], TestRrx1 = new byte[8];
+        byte[] TestRtx0 = new byte[8], TestRtx1 = new byte[8], TestKm0 = new byte[16], TestKm1 = new byte[16], TestRn0 = new byte[8], TestRn1 = new byte[8];
         byte[] g_TestReceiverID_list = new byte[31 * 5];
         // a V/V' that cannot match
         byte[] Invalid_Data = new byte[16];

@@ -8,7 +8,7 @@ namespace Modules.Repeater
     /// Bindable row for one test case. Only IsSelected, ID, ItemName and ItemDesc raise change
     /// notifications.
     /// </summary>
-    public class TestItems : INotifyPropertyChanged
+    public class TestItems : INotifyPropertyChanged, Infrastructure.Controls.ITestItem
     {
         private delegate int _pFunc();
 

@@ -6,9 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
-using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Regions;
-using Infrastructure.Regions;
 using System.Data;
 using System.Data.SqlClient;
 using Modules.Repeater.Views;
@@ -19,6 +17,7 @@ using Infrastructure;
 using System.Security.Cryptography;
 using HDCP2xBasic;
 using Database;
+using ResultChkDialog = Modules.Transmitter.Views.ResultChkDialog;
 
 
 namespace Modules.Repeater
@@ -149,9 +148,8 @@ namespace Modules.Repeater
         private static bool g_IsGenerateReport = true;
         private static TextBlock g_StatusTextBlock = null;
         /// <summary>
-        /// Index into InitTestItems of the test now running. At -1 nothing is selected, and
-        /// NoSupport and DetectVideoCheckResult would then index out of range, so it must be set
-        /// before either is called.
+        /// Index into InitTestItems of the item focused in the tree. At -1 nothing is selected, and
+        /// NoSupport would then index out of range, so it must be set before it is called.
         /// </summary>
         private static int g_FocusItem = -1;
         /// <summary>
@@ -312,14 +310,14 @@ namespace Modules.Repeater
 
             // Fails unless the item expects video ("O"), no error code was passed and the source
             // side reported no error.
-            if (InitTestItems[g_FocusItem].IsOutVideo != "O" || errorcode != 0 || g_SourceError != 0x00) testretvalue = 0;    //overwrite if source error occurs
+            if (currentitem.IsOutVideo != "O" || errorcode != 0 || g_SourceError != 0x00) testretvalue = 0;    //overwrite if source error occurs
             int bDefaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
 
             {
                 // The first argument is the pass/fail verdict worked out above. Tests that expect
                 // clean video get ten times the normal timeout so the operator can inspect the
                 // picture.
-                ResultChkDialog reswin = new ResultChkDialog(testretvalue == 1,  InitTestItems[g_FocusItem].ItemName, (InitTestItems[g_FocusItem].IsOutVideo == "O" &&
+                ResultChkDialog reswin = new ResultChkDialog(testretvalue == 1,  currentitem.ItemName, (currentitem.IsOutVideo == "O" &&
                                                                                                                             errorcode == 0) ?    
                             g_TimerCount * 10 : g_TimerCount, bDefaultVideoType);
                 // The operator's video choice comes back through this event into g_OutVideoType;
@@ -331,11 +329,6 @@ namespace Modules.Repeater
             // Always returns 0 whatever the verdict; the operator's result is carried only through
             // g_OutVideoType.
             return 0;
-        }
-
-        public static void SetVideoStatus(int VideoType)
-        {
-            g_OutVideoType = VideoType;
         }
     }
 }

@@ -1,12 +1,12 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Reflection;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
-using Microsoft.Practices.Prism.Events;
+using Microsoft.Practices.Unity;
 using Microsoft.Win32;
 using Infrastructure;
-using Infrastructure.Events;
 using Infrastructure.Extensions;
 using HTMLReportEngine;
 using System.Windows.Controls;
@@ -14,6 +14,7 @@ using Database;
 using System.Data;
 using System.Windows.Threading;
 using System.Windows;
+using System.Windows.Media;
 using HDCP2xBasic;
 using Modules.Repeater.Views;
 
@@ -25,6 +26,78 @@ namespace Modules.Repeater
     public partial class RepeaterModule : ModuleBase
     {
         #region 方法
+        public RepeaterModule(IUnityContainer container, IRegionManager regionManager)
+            : base(container, regionManager)
+        {
+            RegistryKey rootKey = Registry.CurrentUser;
+            RegistryKey softwareKey = rootKey.OpenSubKey("SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree);
+            RegistryKey hdcpKey = softwareKey.OpenSubKey("HDCP", true);
+            if (hdcpKey != null)
+                Permissions = Convert.ToUInt32(hdcpKey.GetValue("Permissions", ""));
+            rootKey.Close();
+
+            // Without bit 0x20000 the tables stay empty, so both runners skip every item.
+            if ((Permissions & 0x20000u) == 0)
+                return;
+
+            //use different color to show different test item paragraph
+            newExternalParagraph[0].Foreground = Brushes.Black;
+            newExternalParagraph[0].Background = Brushes.LightGray;
+            newExternalParagraph[1].Foreground = Brushes.Black;
+            newExternalParagraph[1].Background = Brushes.LightSkyBlue;
+            newExternalParagraph[2].Foreground = Brushes.Black;
+            newExternalParagraph[2].Background = Brushes.LightSeaGreen;
+
+            // Upstream: the source TE runs one regular authentication with the DUT (AKE_No_Stored_km),
+            // as the receiver module's "source_normal_noStored"; DVP_Send_CS runs a whole one with the
+            // repeater's ReceiverID_List checked against the sink TE, DVP_Send_RM the stream management.
+            UpItemsFunc[] upNormal = new UpItemsFunc[] {
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_AKEINIT_RX, TimeOut = 10000 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.READ_AKEINIT_RX, TimeOut = 0 },
+                    new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.FORWARD_AKEINIT_TX, TimeOut = 0 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_AKESENDCERT_RX, TimeOut = 10000 },
+                    new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.FORWARD_AKESENDCERT_TX, TimeOut = 0 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_AKENOSTOREDKM_RX, TimeOut = 1000 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.READ_AKENOSTOREDKM_RX, TimeOut = 200 },
+                    new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.FORWARD_AKENOSTOREDKM_TX, TimeOut = 0 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_LC_INIT_RX, TimeOut = 20 },
+                    new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.FORWARD_LC_INIT_TX, TimeOut = 0 },
+                    new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_SKE_SEND_EKS_RX, TimeOut = 0 }
+            };
+            UpItemsFunc[] upStream = new UpItemsFunc[] { new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.DVP_Send_CS, TimeOut = 0 } };
+            UpItemsFunc[] upStreamManage = upStream.Concat(new UpItemsFunc[] { new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.DVP_Send_RM, TimeOut = 0 } }).ToArray();
+
+            // Each item runs the downstream step that names its test (3A/3B: the sink TE as the 1A/1B
+            // receiver or repeater test, 3C-I: a plain receiver, 3C-II: a repeater). Items whose test
+            // no step names (the parents, 3A-05T2 to 3A-07, 3B-06, 3B-07, 3C-02, 3C-03, 3C-08 to 3C-10,
+            // 3C-12 on) get no entry, and both runners skip them. OTP selects the sink TE's receiver
+            // certificate: "1" is the receiver not connected before.
+            string[] itemNames = { "3A-01", "3A-02", "3A-03", "3A-04", "3A-05T1", "3B-01", "3B-02", "3B-03", "3B-04", "3B-05",
+                                   "3C-01", "3C-01-1", "3C-01-2", "3C-01-3", "3C-01-4", "3C-04", "3C-05", "3C-06", "3C-07", "3C-11" };
+            Repeater_DownFunc_Indx[] downSteps = { Repeater_DownFunc_Indx.RepDown_3A_01, Repeater_DownFunc_Indx.RepDown_3A_02,
+                Repeater_DownFunc_Indx.RepDown_3A_03, Repeater_DownFunc_Indx.RepDown_3A_04, Repeater_DownFunc_Indx.RepDown_3A_05,
+                Repeater_DownFunc_Indx.RepDown_3B_01a, Repeater_DownFunc_Indx.RepDown_3B_02, Repeater_DownFunc_Indx.RepDown_3B_03a,
+                Repeater_DownFunc_Indx.RepDown_3B_04, Repeater_DownFunc_Indx.RepDown_3B_05,
+                Repeater_DownFunc_Indx.RepDown_3C_I_01a, Repeater_DownFunc_Indx.RepDown_3C_I_01b, Repeater_DownFunc_Indx.RepDown_3C_I_01c,
+                Repeater_DownFunc_Indx.RepDown_3C_I_01d, Repeater_DownFunc_Indx.RepDown_3C_I_01e, Repeater_DownFunc_Indx.RepDown_3C_I_04,
+                Repeater_DownFunc_Indx.RepDown_3C_I_05, Repeater_DownFunc_Indx.RepDown_3C_I_06, Repeater_DownFunc_Indx.RepDown_3C_I_07,
+                Repeater_DownFunc_Indx.RepDown_3C_II_01a };
+            for (int indx = 0; indx < itemNames.Length; indx++)
+            {
+                DownItemFunc[itemNames[indx]] = new DownItemsFunc[] {
+                    new DownItemsFunc() { Dir = "rx", Func_Indx = downSteps[indx], OTP = itemNames[indx] == "3A-02" ? "1" : "0" } };
+                UpItemFunc[itemNames[indx]] = itemNames[indx].StartsWith("3C-01-") ? upStreamManage : itemNames[indx].StartsWith("3C") ? upStream : upNormal;
+            }
+            // 3C-04 to 3C-07: the source TE starts a new authentication after AKE_Init, during the
+            // locality check (the abandoned L' dropped), after SKE_Send_Eks and during link
+            // synchronization.
+            UpItemFunc["3C-04"] = upNormal.Take(3).Concat(upStream).ToArray();
+            UpItemFunc["3C-05"] = upNormal.Take(8).Concat(new UpItemsFunc[] { new UpItemsFunc() { Dir = "check", Func_Indx = FuncList_Indx.CHECK_DUMP_STATUS, TimeOut = 0 } }).Concat(upStream).ToArray();
+            UpItemFunc["3C-06"] = upNormal.Take(10).Concat(upStream).ToArray();
+            UpItemFunc["3C-07"] = upNormal.Concat(upStream).ToArray();
+            // UpItemsInter stays 0 for every item: one pass through its list.
+        }
+
         protected override void InitializeModule()
         {
             // Bit 0x20000 of Permissions gates this module's navigation and home views.
@@ -197,6 +270,8 @@ namespace Modules.Repeater
             uint timeout = 0;
 
             g_SourceEnd = false;
+            // No sink slot is published yet in this run: the source waits for the sink's first one.
+            sinktestitem = -1;
             RichTextBox rtb = (RichTextBox)Log_ExtWin;
             if (Thread.CurrentThread != rtb.Dispatcher.Thread)
                 rtb.Dispatcher.Invoke(DispatcherPriority.DataBind, (Action)(() =>
@@ -273,10 +348,9 @@ namespace Modules.Repeater
             int index = 0;
             for (i = 0; i < InitTestItems.Length; i++)
             {
-                // An unset IsSelected counts as selected here, but the sink side only runs items
-                // where it is explicitly true. Only items present in UpItemFunc are driven from
-                // the source side.
-                if ((InitTestItems[i].IsSelected ?? true) && UpItemFunc.ContainsKey(InitTestItems[i].ItemName))
+                // As on the sink side, only items where IsSelected is explicitly true run. Only
+                // items present in UpItemFunc are driven from the source side.
+                if ((InitTestItems[i].IsSelected == true) && UpItemFunc.ContainsKey(InitTestItems[i].ItemName))
                 {
                     if (Thread.CurrentThread != rtb.Dispatcher.Thread)
                     {
@@ -649,11 +723,11 @@ namespace Modules.Repeater
                                     break;
                                 }
                             }
-                            // Any failing step is followed by a DVP_NET_RST using the last OTP
-                            // value, before the dump.
+                            // Any failing step is followed by a reset of the side-information
+                            // handshake using the last OTP value, before the dump.
                             if (timeout != 0)
                             {
-                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)FuncList_Indx.DVP_NET_RST, "", pwr_value, 1);
+                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", pwr_value, 1);
                             }
 
                             if (timeout != 0) SinkTE_core.msg_trig_dump(SinkTE_core.get_dev("sink"), 0x10);
@@ -712,6 +786,8 @@ namespace Modules.Repeater
                             bool? dlgresult = null;
                             // dlgresult is always true, so the early-exit branch below never runs.
                             dlgresult = true;
+                            // The operator's video check reaches g_OutVideoType through SetVideoStatus.
+                            rtb.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)(() => DetectVideoCheckResult(InitTestItems[i], (int)timeout)));
                             if (Thread.CurrentThread != rtb.Dispatcher.Thread)
                                 rtb.Dispatcher.Invoke(DispatcherPriority.DataBind, (Action)(() =>
                                 {
@@ -811,7 +887,7 @@ namespace Modules.Repeater
 
             // The report goes under the Report_ folder, while per-run logs use the Log_ folder of
             // the same sanitized name.
-            report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + logpathsink, "HDCP2x_Report.html");
+            if (g_IsGenerateReport) report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + logpathsink, "HDCP2x_Report.html");
 
             g_otp = pwr_value;
             SetStatusText("All tests are finished");

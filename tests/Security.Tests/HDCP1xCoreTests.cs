@@ -111,7 +111,7 @@ public class HDCP1xCoreTests
             // AKE_Send_Cert buffer (kind 3): 13-bit base packed twice
             Assert.Equal((0x0020u << 16) | 0x0020u, board.wregRead(dev.regbase + 0x23));
             // constant word 0: dkey0 address low, Rrx address high
-            Assert.Equal(0x0540u | (0x0550u << 16), BitConverter.ToUInt32(board.Ahb[dev.ahb_sel], 0x0500));
+            Assert.Equal(hdcp1xTE_core.dkey0_addr | (0x0550u << 16), BitConverter.ToUInt32(board.Ahb[dev.ahb_sel], 0x0500));
         }
     }
 }

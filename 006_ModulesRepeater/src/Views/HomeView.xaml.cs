@@ -13,7 +13,6 @@ using Microsoft.Practices.Prism.Regions;
 using Microsoft.Win32;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.PropertyGrid;
-using Xceed.Wpf.Toolkit.PropertyGrid.Editors;
 using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace Modules.Repeater.Views

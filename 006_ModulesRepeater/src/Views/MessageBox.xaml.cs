@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Microsoft.Practices.Prism.Events;
 using HDCP2xBasic;
 
 namespace Modules.Repeater.Views
