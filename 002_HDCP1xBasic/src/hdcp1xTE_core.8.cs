@@ -1,76 +1,13 @@
 using System;
-using System.Collections;
-using System.Windows.Controls;
 using FXLibrary;
 
 namespace HDCP1xBasic
 {
     public partial class hdcp1xTE_core
     {
-        string g_TE_VERSION = "";
         uint lastDdcOffset;
 
-        #region board open / configuration (called by the modules)
-        /// <summary>
-        /// Sets the role ("source"/"sink"), the log window and the log folder, opens the init log,
-        /// and on the first call opens the board (the user picks it when the scan finds several)
-        /// and builds the engines and the clock. 0 = OK.
-        /// </summary>
-        public uint hdcp1xTE_init(string mode, object logWin, object logExWin, string logDir, string initLogName)
-        {
-            g_mode = mode;
-            s_logwin = (RichTextBox)logWin;
-            LogDir = logDir;
-            createlogfile(initLogName);
-            if (FXintf != null) return 0;
-
-            usbScanList = FX2intf.UsbScan();
-            selectedScanItem = 0;
-            if (usbScanList.Count == 0)
-            {
-                print_result("Error: No TE board found on USB!\r\n");
-                return 1;
-            }
-            if (usbScanList.Count > 1 && s_logwin != null && s_logwin.Dispatcher.Invoke(() => new MessageBoxWin1(this).ShowDialog()) != true)
-            {
-                print_result("Error: No TE board selected!\r\n");
-                return 1;
-            }
-            FX2intf board = new FX2intf();
-            if (board.Open(selectedScanItem) != 0)
-            {
-                print_result(string.Format("Error: Can't open TE board {0}!\r\n", usbScanList[selectedScanItem]));
-                return 1;
-            }
-            FXintf = board;
-            source.DevName = "source";
-            sink.DevName = "sink";
-            extsource.DevName = "extsource";
-            set_base_addr(FXintf, 0x1000, ref source);
-            set_base_addr(FXintf, 0x3000, ref sink);
-            set_base_addr(FXintf, 0x5000, ref extsource);
-            g_Clock = new Clock(FXintf, this);
-            return 0;
-        }
-
-        public ArrayList GetUsbScanList()
-        {
-            return usbScanList;
-        }
-
-        public void SetSelectedScanItem(int index)
-        {
-            selectedScanItem = index;
-        }
-
-        /// <summary>
-        /// Holds the source engine's RISC, which polls the DUT, in reset; init_run_core releases it.
-        /// </summary>
-        public uint polling_off()
-        {
-            return risc_reset_assert(source);
-        }
-
+        #region configuration (called by the modules)
         /// <summary>
         /// Sets the TX/RX lanes for g_DEVICE and g_mode and initialises both engines.
         /// </summary>
@@ -85,23 +22,8 @@ namespace HDCP1xBasic
             return 0;
         }
 
-        public devstruct get_dev(string name)
-        {
-            if (name == "source") return source;
-            if (name == "sink") return sink;
-            return extsource;
-        }
-
-        public void SetLogRealTime(bool bRealTime) { g_realtime_log = bRealTime; }
-        public void Set_TE_VERSION(string version) { g_TE_VERSION = version; }
-        public string Get_VERSION() { return g_VERSION; }
         public void Set_DEVICE(uint device) { g_DEVICE = ((_E_devName)device).ToString(); }
-        public string Get_DEVICE() { return g_DEVICE; }
-        public void Set_verbose(uint verbose) { g_verbose = verbose; }
-        public void Set_interim_verbose(uint verbose) { g_interim_verbose = verbose; }
         public void Set_Max_KSV(uint max_ksv) { g_max_ksv = max_ksv; }
-        public void Set_Authe_Count(uint authe_count) { g_authe_count = authe_count; }
-        public void Set_HPD_time(uint hpd_time) { g_HPD_time = hpd_time; }
         public void Set_Monitor_Pattern(uint pattern) { g_Monitor_Pattern = pattern; }
         public void Set_Cp_Edid_Hpd(uint cp_edid_hpd) { g_cp_edid_hpd = cp_edid_hpd; }
         public void Set_Sink_1_1_Feature_Supported(uint supported) { g_sink_1_1_feature_supported = supported; }

@@ -1,40 +1,8 @@
-using System.Windows.Controls;
-using FXLibrary;
-
 namespace HDCP2xBasic
 {
     public partial class hdcp2xTE_core
     {
-        #region board open / configuration (called by the modules)
-        /// <summary>
-        /// Sets the role ("source"/"sink"), the log window and the log folder, opens the init log,
-        /// and on the first call opens the board and builds the source, sink and extsource engines.
-        /// logExWin and the last argument are not read. 0 = OK.
-        /// </summary>
-        public uint hdcp2xTE_init(string mode, object logWin, object logExWin, string logDir, string initLogName, bool bReserved = false)
-        {
-            g_mode = mode;
-            s_logwin = (RichTextBox)logWin;
-            LogDir = logDir;
-            createlogfile(initLogName);
-            if (FXintf != null) return 0;
-
-            FX2intf board = new FX2intf();
-            if (FX2intf.UsbScan().Count == 0 || board.Open(0) != 0)
-            {
-                print_result("Error: Can't open TE board!\r\n");
-                return 1;
-            }
-            FXintf = board;
-            source.DevName = "source";
-            sink.DevName = "sink";
-            extsource.DevName = "extsource";
-            set_base_addr(FXintf, 0x1000, ref source);
-            set_base_addr(FXintf, 0x3000, ref sink);
-            set_base_addr(FXintf, 0x5000, ref extsource);
-            return 0;
-        }
-
+        #region configuration (called by the modules)
         /// <summary>
         /// Sets the TX/RX lanes (the TE side that faces the DUT takes g_DEVICE, the other HDMI) and
         /// initialises both engines.
@@ -49,21 +17,6 @@ namespace HDCP2xBasic
                 TE_init(sink);
             }
             return 0;
-        }
-
-        public devstruct get_dev(string name)
-        {
-            if (name == "source") return source;
-            if (name == "sink") return sink;
-            return extsource;
-        }
-
-        /// <summary>
-        /// Holds the source engine's RISC, which polls the DUT, in reset; init_run_core releases it.
-        /// </summary>
-        public uint polling_off()
-        {
-            return risc_reset_assert(source);
         }
 
         /// <summary>
@@ -85,17 +38,11 @@ namespace HDCP2xBasic
         #endregion
 
         #region settings (called by the modules)
-        public void SetLogRealTime(bool bRealTime) { g_realtime_log = bRealTime; }
-        public void Set_TE_VERSION(string version) { g_TE_VERSION = version; }
         public void Set_VERSION(uint version) { g_VERSION = ((_E_HdcpProtocol)version == _E_HdcpProtocol.PRO2_2) ? "2.2" : "2.3"; }
-        public string Get_VERSION() { return g_VERSION; }
         public void Set_DEVICE(uint device) { g_DEVICE = (device == (uint)_E_devName.HDMI) ? "HDMI" : "MHL"; }
-        public string Get_DEVICE() { return g_DEVICE; }
         public void Set_VPG_EN(uint vpg_en) { g_VPG_EN = vpg_en; }
         public void Set_UseTestKey(uint use_test_key) { g_UseTestKey = use_test_key; }
         public void Set_SourceTestKey(uint test_key) { g_SourceTestKey = test_key; }
-        public void Set_verbose(uint verbose) { g_verbose = verbose; }
-        public void Set_interim_verbose(uint verbose) { g_interim_verbose = verbose; }
         public void Set_rand_gen(uint rand_gen) { g_rand_gen = rand_gen; }
         public void Set_time_out(uint time_out) { g_time_out = time_out; }
         public void Set_ddc_time_out(uint time_out) { g_ddc_time_out = time_out; }
@@ -105,8 +52,6 @@ namespace HDCP2xBasic
         public void Set_AUTH_done_time(uint time) { g_AUTH_done_time = time; }
         public void Set_ddc_output_clk(uint clk) { g_ddc_output_clk = clk; }
         public void Set_Not_stop_hdcp_disable_error(uint not_stop) { g_Not_stop_hdcp_disable_error = not_stop; }
-        public void Set_Authe_Count(uint authe_count) { g_authe_count = authe_count; }
-        public void Set_HPD_time(uint hpd_time) { g_HPD_time = hpd_time; }
         public void Set_HPD_time_CTS(uint hpd_time) { g_HPD_time_CTS = hpd_time; }
         public void Set_HDCP_EN_CLR(uint hdcp_en_clr) { g_HDCP_EN_CLR = hdcp_en_clr; }
         public void Set_REAUTH_REQ_OLD(uint reauth_req_old) { g_REAUTH_REQ_OLD = reauth_req_old; }

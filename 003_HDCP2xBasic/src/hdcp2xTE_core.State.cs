@@ -45,7 +45,6 @@ namespace HDCP2xBasic
 
         // Versions shown in the report title
         public string g_2xTE_VERSION = "", g_VERSION_DATE = "";
-        string g_TE_VERSION = "";
 
         // Settings
         double g_TimerDiff, g_GapTime;
