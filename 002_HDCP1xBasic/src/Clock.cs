@@ -1,6 +1,10 @@
 using FXLibrary;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
     public class Clock
     {
@@ -16,12 +20,20 @@ namespace HDCP1xBasic
         private uint CNST_FREQ_SETTLE;
         private uint CNST_FREQ_MASK;
 
+#if HDCP2X
+        private hdcp2xTE_core g_hdcp2xTE_core = null;
+#else
         private hdcp1xTE_core g_hdcp2xTE_core = null;
+#endif
 
         //=================================
         // Class Constructor/Destructor
         //=================================
+#if HDCP2X
+        public Clock(FX2intf intf_p, hdcp2xTE_core pParent)
+#else
         public Clock(FX2intf intf_p, hdcp1xTE_core pParent)
+#endif
         {
             g_hdcp2xTE_core = pParent;
 

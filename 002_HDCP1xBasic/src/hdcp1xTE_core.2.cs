@@ -2,10 +2,19 @@ using System;
 using System.Windows;
 using System.Diagnostics;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
+#if HDCP2X
+    public partial class hdcp2xTE_core
+#else
     public partial class hdcp1xTE_core
+#endif
     {
+#if !HDCP2X
 
         //test2C
         uint source_CompareR0(ulong An, ulong Km, uint bRepeater = 0, uint bShortRead = 1, uint b128FrameRead = 1)
@@ -173,6 +182,7 @@ namespace HDCP1xBasic
 
 
 
+#endif
         uint source_WregWriteBit(uint RegAddr, uint RegBitMask, uint RegVal, uint reTryTimes = 3)
         {
             uint regVal = FXintf.wregRead(RegAddr);
@@ -193,6 +203,7 @@ namespace HDCP1xBasic
             }
             return 0;
         }
+#if !HDCP2X
 
 
 
@@ -1028,6 +1039,7 @@ namespace HDCP1xBasic
 
 
 
+#endif
     }
 
 

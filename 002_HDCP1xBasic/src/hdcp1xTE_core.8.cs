@@ -30,7 +30,7 @@ namespace HDCP1xBasic
         public void Set_Sink_Manual_HPD_Supported(uint supported) { g_sink_manual_hpd_supported = supported; }
         #endregion
 
-        #region TE check / clock
+        #region TE check
         /// <summary>
         /// Core check after the clock check: prints the control and status word of each engine and,
         /// with core_check set, runs the engine memory test.
@@ -44,21 +44,6 @@ namespace HDCP1xBasic
                 if (core_check != 0) error |= mem_test(dev);
             }
             return error;
-        }
-
-        /// <summary>
-        /// Programs synthesizer 1 with the pixel clock (kHz) of the timing vpg_set programs next;
-        /// "NOPE" leaves the clock as it is.
-        /// </summary>
-        uint pll_set(string timing)
-        {
-            uint pixel_clock;
-            if (timing == "480p" || timing == "576p50") pixel_clock = 27000;
-            else if (timing == "720p") pixel_clock = 74250;
-            else if (timing == "1080p") pixel_clock = 148500;
-            else return 0;
-            g_Clock.clockSyncSet(0x212, pixel_clock, pixel_clock, pixel_clock);
-            return 0;
         }
         #endregion
 

@@ -22,7 +22,7 @@ namespace HDCP1xBasic
         /// <summary>
         /// Sets the role ("source"/"sink"), the log window and the log folder, opens the init log,
         /// and on the first call opens the board (the user picks it when the scan finds several)
-        /// and builds the engines (and, for HDCP 1.x, the clock). logExWin and the 2.x core's last
+        /// and builds the engines and the clock. logExWin and the 2.x core's last
         /// argument are not read; the 2.x core opens the first board. 0 = OK.
         /// </summary>
 #if HDCP2X
@@ -64,9 +64,22 @@ namespace HDCP1xBasic
             set_base_addr(FXintf, 0x1000, ref source);
             set_base_addr(FXintf, 0x3000, ref sink);
             set_base_addr(FXintf, 0x5000, ref extsource);
-#if !HDCP2X
             g_Clock = new Clock(FXintf, this);
-#endif
+            return 0;
+        }
+
+        /// <summary>
+        /// Programs synthesizer 1 with the pixel clock (kHz) of the timing vpg_set programs next;
+        /// "NOPE" leaves the clock as it is.
+        /// </summary>
+        uint pll_set(string timing)
+        {
+            uint pixel_clock;
+            if (timing == "480p" || timing == "576p50") pixel_clock = 27000;
+            else if (timing == "720p") pixel_clock = 74250;
+            else if (timing == "1080p") pixel_clock = 148500;
+            else return 0;
+            g_Clock.clockSyncSet(0x212, pixel_clock, pixel_clock, pixel_clock);
             return 0;
         }
 

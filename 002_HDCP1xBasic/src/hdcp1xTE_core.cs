@@ -4,9 +4,17 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 
+#if HDCP2X
+namespace HDCP2xBasic
+#else
 namespace HDCP1xBasic
+#endif
 {
+#if HDCP2X
+    public partial class hdcp2xTE_core
+#else
     public partial class hdcp1xTE_core
+#endif
     {
         /// <summary>
         /// Programs the video pattern generator for one named timing ("480p", "720p", "1080p",
@@ -280,6 +288,7 @@ namespace HDCP1xBasic
             FXintf.wregWrite(0x8040, 0x00000000);
         }
 
+#if !HDCP2X
         /// <summary>
         /// Picks TX and RX lane types from g_DEVICE and g_mode; for MHL with any g_mode other than
         /// "source" or "sink" nothing is configured and no error is printed.
@@ -996,5 +1005,6 @@ namespace HDCP1xBasic
             print_log(string.Format("{0,-4}The first part of authentication has started\r\n", ""));
             return 0;
         }
+#endif
     }
 }

@@ -19,19 +19,19 @@ namespace HDCP2xBasic
             return 0;
         }
 
-        /// <summary>
-        /// Nonzero bNoSignal sets bit 31 of 0x211 to mute the TX output; zero clears it.
-        /// </summary>
-        public uint VideoMute(uint bNoSignal)
-        {
-            uint reg = FXintf.wregRead(0x211);
-            FXintf.wregWrite(0x211, (bNoSignal != 0) ? (reg | 0x80000000) : (reg & 0x7FFFFFFF));
-            return 0;
-        }
+        public void VideoMute(uint bNoSignal) { video_mute(bNoSignal); }
 
+        /// <summary>
+        /// As SP3 of the 1.x source: the PLL and the pattern generator (with the DDC clock) for the
+        /// timing g_VPG_EN selects (1: 480p, 2: 720p, 3: 1080p, 4: 576p50); "NOPE" (external
+        /// generator) stops the internal one and unmutes the output.
+        /// </summary>
         public uint VideoOn()
         {
-            return VideoMute(0);
+            string timing = (g_VPG_EN == 1) ? "480p" : (g_VPG_EN == 2) ? "720p" : (g_VPG_EN == 3) ? "1080p" : (g_VPG_EN == 4) ? "576p50" : "NOPE";
+            pll_set(timing);
+            vpg_set(timing);
+            return 0;
         }
 
         public void reset_Edid_Initialized_Flag() { g_Edid_Initialized = false; }

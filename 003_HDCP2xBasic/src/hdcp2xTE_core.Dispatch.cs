@@ -89,11 +89,11 @@ namespace HDCP2xBasic
                 case FuncList_Indx.DVP_Send_CS:
                     draw(Rtx, TestRtx0, TestRtx1);
                     if ((rst = Connect("rx", dev, g_time_out)) != 0) return rst;
-                    if ((rst = AKE_Init("tx", dev, 0)) != 0) return rst;
+                    if ((rst = AKE_Init("tx", dev, g_AKE_init_send_time)) != 0) return rst;
                     if ((rst = AKE_Send_Cert("rx", dev, g_time_out)) != 0) return rst;
                     if ((rst = ftn_source_check_RxID_action()) != 0) return rst;
                     if ((rst = LC_Init("tx", dev, 0)) != 0) return rst;
-                    if ((rst = LC_Send_L_prime("rx", dev, 20)) != 0) return rst;
+                    if ((rst = LC_Send_L_prime("rx", dev, g_LC_Send_L_prime_receive_time)) != 0) return rst;
                     if ((rst = SKE_Send_Eks("tx", dev, 0)) != 0) return rst;
                     return ftn_source_check_repeater_action();
                 // RepeaterAuth_Stream_Manage and the DUT's Stream_Ready (M')
