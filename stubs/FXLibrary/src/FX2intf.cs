@@ -1,9 +1,11 @@
 // Stand-in for FXLibrary, the boards' USB interface library (not available here): a plain in-memory
-// board. Registers, AHB memory, the DDC devices and the I2C ports are kept in memory; the helpers that
-// only compute on their arguments (GetKm, Sha1Cal, array_diff, AHB_diff_mem, the hex dumps) do that work.
+// board. Registers, AHB memory, the DDC devices and the I2C ports are kept in memory, per opened board
+// index (every FX2intf that opens an index shares that board's memory); the helpers that only compute
+// on their arguments (GetKm, Sha1Cal, array_diff, AHB_diff_mem, the hex dumps) do that work. The HDCP
+// 1.x cipher is refused with a non-zero status.
 using System;
 using System.Collections;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Security.Cryptography;
 using System.Text;
@@ -14,16 +16,20 @@ namespace FXLibrary
     {
         // Board memory: 32-bit registers, one 8 KB AHB window per ahb_sel, 256 bytes per DDC device
         // address, 256 bytes per (I2C port << 8 | device address), the interrupt status word.
-        public readonly Dictionary<uint, uint> Registers = new Dictionary<uint, uint>();
-        public readonly Dictionary<uint, byte[]> Ahb = new Dictionary<uint, byte[]>();
-        public readonly Dictionary<uint, byte[]> Ddc = new Dictionary<uint, byte[]>();
-        public readonly Dictionary<uint, byte[]> I2c = new Dictionary<uint, byte[]>();
+        // Open hands each instance the memory of the board it opens; the cores' run threads share it.
+        public ConcurrentDictionary<uint, uint> Registers = new ConcurrentDictionary<uint, uint>();
+        public ConcurrentDictionary<uint, byte[]> Ahb = new ConcurrentDictionary<uint, byte[]>();
+        public ConcurrentDictionary<uint, byte[]> Ddc = new ConcurrentDictionary<uint, byte[]>();
+        public ConcurrentDictionary<uint, byte[]> I2c = new ConcurrentDictionary<uint, byte[]>();
         public ulong Interrupts;
 
         // Each engine block (0x1000-0x7FFF) has a free-running timer at offset 0x03, counting 1/16 ms.
         const uint RealTimeOffset = 0x03;
         const uint HdcpPort = 0x74;
-        readonly Stopwatch clock = Stopwatch.StartNew();
+        Stopwatch clock = Stopwatch.StartNew();
+
+        // The first instance that opened each board index holds that board's memory.
+        static readonly ConcurrentDictionary<int, FX2intf> openedBoards = new ConcurrentDictionary<int, FX2intf>();
 
         public static ArrayList UsbScan()
         {
@@ -32,14 +38,19 @@ namespace FXLibrary
 
         public uint Open(int index)
         {
-            return index == 0 ? 0u : 1u;
+            if (index != 0) return 1;
+            FX2intf board = openedBoards.GetOrAdd(index, this);
+            Registers = board.Registers;
+            Ahb = board.Ahb;
+            Ddc = board.Ddc;
+            I2c = board.I2c;
+            clock = board.clock;
+            return 0;
         }
 
-        static byte[] Area(Dictionary<uint, byte[]> store, uint key, int size)
+        static byte[] Area(ConcurrentDictionary<uint, byte[]> store, uint key, int size)
         {
-            byte[] area;
-            if (!store.TryGetValue(key, out area)) store[key] = area = new byte[size];
-            return area;
+            return store.GetOrAdd(key, k => new byte[size]);
         }
 
         public uint wregWrite(uint addr, uint data)
@@ -143,10 +154,11 @@ namespace FXLibrary
 
         /// <summary>The HDCP 1.x block cipher run of the authentication: first output, R0 and M0
         /// from Km, REPEATER and An. Its tables (LFSR taps, S-boxes) are the licensed HDCP
-        /// specification's and are not in this stand-in, so it refuses to compute.</summary>
+        /// specification's and are not in this stand-in, so it refuses with a non-zero status and
+        /// leaves the outputs as they are.</summary>
         public uint HDCPAuthenticationCal(ulong Km, uint bRepeater, ulong An, ref ulong outA, ref ulong R0, ref ulong M0)
         {
-            throw new NotSupportedException("HDCP 1.x cipher is not part of the FXLibrary stand-in");
+            return 1;
         }
 
         public uint Sha1Cal(byte[] input, uint length, ref byte[] digest)
