@@ -32,7 +32,7 @@ namespace Database
             { "TE_3C12_CASCADE_DEPTH", "1" }, { "TE_3C12_DEVICE_COUNT", "1" }, { "TE_3C18_DEVICE_COUNT", "31" }, { "TE_3C19_CASCADE_DEPTH", "4" },
             { "OneXRepeat_Times", "1" }, { "OneXTimerCount", "60" }, { "OneXmax_ksv", "127" }, { "OneXauthe_count", "1" },
             { "OneXHPD_time", "100" }, { "OneXmonitor_pattern", "0" }, { "OneXcp_edid_hpd", "0" }, { "GenerateReport", "1" },
-            { "OneXsink_1_1_feature_supported", "0" }, { "OneXsink_manual_hpd_supported", "0" },
+            { "OneXsink_1_1_feature_supported", "0" }, { "OneXsink_manual_hpd_supported", "0" }, { "OneXDEVICE", "0" },
         };
 
         // The settings each HomeView shows, in its order: GetSettingsInfo(1) Transmitter, (2) Receiver,
@@ -56,7 +56,7 @@ namespace Database
             "TE_ALLOW_NOT_StoredKm", "TE_1B_CASCADE_DEPTH", "TE_1B_DEVICE_COUNT", "TE_3B_CASCADE_DEPTH", "TE_3B_DEVICE_COUNT",
             "TE_3C11_CASCADE_DEPTH", "TE_3C11_DEVICE_COUNT", "TE_3C12_CASCADE_DEPTH", "TE_3C12_DEVICE_COUNT", "TE_3C18_DEVICE_COUNT",
             "TE_3C19_CASCADE_DEPTH" };
-        private static readonly string[] OneXInfo = { "TE_VERSION", "SW_VERSION", "DEVICE", "OneXRepeat_Times", "OneXTimerCount", "verbose",
+        private static readonly string[] OneXInfo = { "TE_VERSION", "SW_VERSION", "OneXDEVICE", "OneXRepeat_Times", "OneXTimerCount", "verbose",
             "interim_verbose", "OneXmax_ksv", "OneXauthe_count", "OneXHPD_time", "OneXmonitor_pattern", "OneXcp_edid_hpd" };
         private static readonly string[] OneXRepeaterInfo = OneXInfo.Concat(new[] { "OneXsink_1_1_feature_supported", "OneXsink_manual_hpd_supported" }).ToArray();
 
@@ -114,7 +114,8 @@ namespace Database
         public string TE_VERSION { get { return values["TE_VERSION"]; } set { Set(value); } }
         /// <summary>The release version of the program that runs.</summary>
         public string SW_VERSION { get { return System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString(); } }
-        public uint DEVICE { get { return Get(); } set { Set(value.ToString()); } }
+        /// <summary>set 0 keeps the 2.x device (DEVICE), set 1 the 1.x device (OneXDEVICE).</summary>
+        public uint DEVICE { get { return Get(set == 1 ? "OneXDEVICE" : "DEVICE"); } set { Set(value.ToString(), set == 1 ? "OneXDEVICE" : "DEVICE"); } }
         public uint VERSION { get { return Get(); } set { Set(value.ToString()); } }
         public uint Repeat_Times { get { return Get(); } set { Set(value.ToString()); } }
         public uint TimerCount { get { return Get(); } set { Set(value.ToString()); } }

@@ -36,6 +36,16 @@ namespace Security.Tests
         }
 
         [Fact]
+        public void EachProductLineKeepsItsOwnDevice()
+        {
+            new Configure_Settings(1).DEVICE = 1;
+            new Configure_Settings(0).DEVICE = 2;
+
+            Assert.Equal(2u, new Configure_Settings(0).DEVICE);
+            Assert.Equal(1u, new Configure_Settings(1).DEVICE);
+        }
+
+        [Fact]
         public void RevertToDefRestoresTheDefaults()
         {
             Configure_Settings fresh = new Configure_Settings(0);

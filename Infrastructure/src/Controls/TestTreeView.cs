@@ -44,6 +44,7 @@ namespace Infrastructure.Controls
             this.rootText = rootText;
             pModule = items;
             Header = rootText;
+            Tag = homeView;
             Selected += RootRoutedSelectedEventHandler;
             Expanded += RootOnExpanded;
             if (pModule.Length > 0)
