@@ -410,10 +410,14 @@ namespace HDCP1xBasic {
         //----------------------
         //    HDMI connect & disconnect
         //----------------------
-        public unsafe UInt32 hdmi_connected(devstruct dev, int not_set_rx_ready = 0) {
+        /// <summary>
+        /// Use_RTLHPD != 0 follows hdmi_disconnected(dev, 1), whose hardware-timed HPD pulse has
+        /// already set the connected bit; wait_hpd_gap = 0 skips waiting out the HPD low time.
+        /// </summary>
+        public unsafe UInt32 hdmi_connected(devstruct dev, int not_set_rx_ready = 0, UInt32 wait_hpd_gap = 1, UInt32 Use_RTLHPD = 0) {
             // The encryption-clear pulse, the HPD gap wait, the FIFO init, rx ready and the
-            // connect bit all run only when the connected bit is currently clear.
-            if (((FXintf.wregRead(dev.regbase + C_RADDR) >> (int)CR_HDMI_CONNECTED) & 0x1) == 0) { // only run first 3 steps if wasn't connected.
+            // connect bit all run only when the connected bit is currently clear, or after an RTL HPD pulse.
+            if (Use_RTLHPD != 0 || ((FXintf.wregRead(dev.regbase + C_RADDR) >> (int)CR_HDMI_CONNECTED) & 0x1) == 0) { // only run first 3 steps if wasn't connected.
 
                 // CR 20984
                 if (g_HDCP_EN_CLR == 1) {
@@ -422,9 +426,9 @@ namespace HDCP1xBasic {
 
                 //temporary code for changing HPD time < 40ms
                 g_HpdGapTime = System.DateTime.Now.Ticks / 10000 - g_HpdGapTime;
-                if (g_HpdGapTime < 0)
+                if (wait_hpd_gap != 0 && g_HpdGapTime < 0)
                     wait_ms(dev, g_HPD_time);
-                else if (g_HpdGapTime < g_HPD_time)
+                else if (wait_hpd_gap != 0 && g_HpdGapTime < g_HPD_time)
                     wait_ms(dev, g_HPD_time - ((int)g_HpdGapTime)); //temporary code
 
                 // CR 20984

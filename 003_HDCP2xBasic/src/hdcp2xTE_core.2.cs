@@ -456,7 +456,7 @@ namespace HDCP2xBasic
             FXintf.wregWrite(VideoStatusAddr, ((FXintf.wregRead(VideoStatusAddr) & 0xfffffff0) | 15));
             FXintf.wregWrite(RxCtrlRegAddr, 0x0);
 
-            hdmi_connected(sink, (int)not_set_rx_ready);
+            hdmi_connected(sink, (int)not_set_rx_ready, 0, 1);
 
             // Resets the counter that limits AKE_Init restarts in sink_1A_04.
             g_WriteAkeInitCount = 0;
@@ -603,7 +603,7 @@ namespace HDCP2xBasic
             if (sub_call > 0)
             {
                 hdmi_disconnected(sink, 1);
-                hdmi_connected(sink, 0);
+                hdmi_connected(sink, 0, 1, 1);
                 if ((return_val = sink_STEP_1A_01_2(0, 0)) != 0)
                 {
                     print_result(string.Format("Error: DUT does not restart Authentication and Key Exchange (Ref-1A-7)\r\n"));
@@ -722,7 +722,7 @@ namespace HDCP2xBasic
             if (sub_call > 0)
             {
                 hdmi_disconnected(sink, 1);
-                hdmi_connected(sink, 0);
+                hdmi_connected(sink, 0, 1, 1);
                 if ((return_val = sink_STEP_1A_01_2(0, 0)) != 0)
                 {
                     print_result(string.Format("Error: DUT does not restart Authentication and Key Exchange (Ref-1A-7)\r\n"));
@@ -764,7 +764,7 @@ namespace HDCP2xBasic
             if (sub_call > 0)
             {
                 hdmi_disconnected(sink, 1);
-                hdmi_connected(sink, 0);
+                hdmi_connected(sink, 0, 1, 1);
                 // Cleared before the reconnect, so the restarted exchange sends L again.
                 lv_not_send_L_8051 = 0;
                 if ((return_val = sink_STEP_1A_01_2(0, 0)) != 0)
@@ -810,7 +810,7 @@ namespace HDCP2xBasic
             if (sub_call > 0)
             {
                 hdmi_disconnected(sink, 1);
-                hdmi_connected(sink, 0);
+                hdmi_connected(sink, 0, 1, 1);
                 if ((return_val = sink_STEP_1A_01_2(0, 0)) != 0)
                 {
                     print_result(string.Format("Error: DUT does not restart Authentication and Key Exchange (Ref-1A-7)\r\n"));

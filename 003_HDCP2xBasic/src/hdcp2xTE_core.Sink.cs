@@ -32,7 +32,8 @@ namespace HDCP2xBasic
             return 0;
         }
         /// <summary>
-        /// AKE_Send_Cert, then the km message the DUT chooses, answered with H' (and pairing).
+        /// AKE_Send_Cert, then AKE_Stored_km (AKE_No_Stored_km too with g_TE_ALLOW_NOT_StoredKm),
+        /// answered with H' (and pairing).
         /// </summary>
         public uint sink_STEP_1A_01_3(uint sub_call)
         {
@@ -45,7 +46,12 @@ namespace HDCP2xBasic
             {
                 return Error_sink_test;
             }
-            if ((return_val = sink_km_H_prime(new ArrayList() { msg_indx.AKE_Stored_km, msg_indx.AKE_No_Stored_km })) != 0)
+            ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Stored_km };
+            if (g_TE_ALLOW_NOT_StoredKm != 0)
+            {
+                msg_ID_array.Add(msg_indx.AKE_No_Stored_km);
+            }
+            if ((return_val = sink_km_H_prime(msg_ID_array)) != 0)
             {
                 return return_val;
             }
@@ -200,10 +206,14 @@ namespace HDCP2xBasic
                 return return_val;
             }
             hdmi_disconnected(sink, 1);
-            hdmi_connected(sink, 0);
+            hdmi_connected(sink, 0, 1, 1);
             if ((return_val = sink_STEP_1A_01_2(0, 0)) != 0)
             {
                 return return_val;
+            }
+            if (AKE_Send_Cert("tx", sink, 0) != 0)
+            {
+                return Error_sink_test;
             }
             return sink_STEP_1A_02_1();
         }
@@ -420,7 +430,7 @@ namespace HDCP2xBasic
                 return return_val;
             }
             hdmi_disconnected(sink, 1);
-            hdmi_connected(sink, 0);
+            hdmi_connected(sink, 0, 1, 1);
             if ((return_val = sink_STEP_1A_01_2(1, 0)) != 0)
             {
                 print_result(string.Format("Error: DUT does not restart Authentication and Key Exchange (Ref-1B-7)\r\n"));

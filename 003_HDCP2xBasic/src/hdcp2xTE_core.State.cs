@@ -44,7 +44,8 @@ namespace HDCP2xBasic
         Dictionary<string, uint[]> sink_Time_list = new Dictionary<string, uint[]>();
 
         // Versions shown in the report title
-        public string g_2xTE_VERSION = "", g_VERSION_DATE = "";
+        public string g_VERSION_DATE = "";
+        public string g_2xTE_VERSION { get { return g_TE_VERSION; } }
 
         // Settings
         double g_TimerDiff, g_GapTime;

@@ -87,4 +87,30 @@ public class HDCP2xCoreTests
         byte[] m = new HMACSHA256(SHA256.HashData(kd)).ComputeHash(streams.Concat(seqNumM).ToArray());
         Assert.Equal(m, Ahb(board, ahb, hdcp2xTE_core.hmac_result_addr, 32));
     }
+
+    [Fact]
+    public void ReconnectAfterTheHardwareTimedHpdPulseInitialisesTheReceiverAgain()
+    {
+        var (board, core) = SinkCore();
+        core.Set_HPD_time(1);
+        uint rxReady = hdcp2xTE_core.SET | (1u << hdcp2xTE_core.SIC_RX_READY);
+        uint sideInfo = core.extsource.regbase + hdcp2xTE_core.SIDE_INFO_CR;
+
+        // the pulse leaves the connected bit set: the 1.x form does nothing more
+        core.hdmi_disconnected(core.sink, 1);
+        core.hdmi_connected(core.sink, 0);
+        Assert.Equal(0u, board.wregRead(sideInfo));
+
+        // the 2.x reconnect (sink_1A_03..06, 1A-12, 1B-07) signals rx ready again
+        core.hdmi_connected(core.sink, 0, 1, 1);
+        Assert.Equal(rxReady, board.wregRead(sideInfo));
+    }
+
+    [Fact]
+    public void ReportTitleVersionIsTheOneTheSettingsSet()
+    {
+        var core = new hdcp2xTE_core();
+        core.Set_TE_VERSION("3.1");
+        Assert.Equal("3.1", core.g_2xTE_VERSION);
+    }
 }
