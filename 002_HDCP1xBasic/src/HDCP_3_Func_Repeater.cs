@@ -81,11 +81,31 @@ namespace HDCP1xBasic
 		set_side_rx_ready,
 
 		sink_begin_test,
+#if HDCP2X
+		// HDCP 2.x items with no 1.4 counterpart (the 1.4 core dispatches 0..50 by number)
+		RepDown_3A_05T2,
+		RepDown_3A_05T3,
+		RepDown_3A_06,
+		RepDown_3A_07T1,
+		RepDown_3A_07T2,
+		RepDown_3B_06,
+		RepDown_3B_07T0,
+		RepDown_3B_07T1,
+		RepDown_3C_12,
+		RepDown_3C_13,
+		RepDown_3C_14,
+		RepDown_3C_15,
+		RepDown_3C_16,
+		RepDown_3C_23,
+		RepDown_3C_24,
+		RepDown_3C_25T1,
+		RepDown_3C_25T2,
+#endif
 		/// <summary>
-		/// Equals 51, the number of members before it; usable as a count or array length only while
-		/// it stays last.
+		/// Equals the number of members before it (51 in the 1.4 core, 68 in the 2.x core); usable
+		/// as a count or array length only while it stays last.
 		/// </summary>
-		repeater_DownFunc_Max		//51
+		repeater_DownFunc_Max		//51, 2.x: 68
 	}
 
 

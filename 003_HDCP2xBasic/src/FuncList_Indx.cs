@@ -24,6 +24,10 @@ namespace HDCP2xBasic
         CHECK_DUMP_STATUS,
         DVP_NET_RST,
         DVP_Send_CS,
-        DVP_Send_RM
+        DVP_Send_RM,
+        SET_CHECK_NOT_RCVLIST,
+        SET_SMNG_PARALLEL,
+        SOURCE_WSINK_END,
+        NO_RXID_LIST_CHECK
     }
 }

@@ -98,15 +98,23 @@ namespace HDCP2xBasic
                     return ftn_source_check_repeater_action();
                 // RepeaterAuth_Stream_Manage and the DUT's Stream_Ready (M')
                 case FuncList_Indx.DVP_Send_RM: return ftn_source_repeater_stream_manage(ref stream_manage_flag);
+                // The DUT must not send its ReceiverID_List upstream (watched by the steps that end the list).
+                case FuncList_Indx.SET_CHECK_NOT_RCVLIST: return ftn_set_lv_check_not_RCVList();
+                case FuncList_Indx.SET_SMNG_PARALLEL: return ftn_set_smng_parallel();
+                // Encryption on after the upstream AKE; the downstream side decides the item.
+                case FuncList_Indx.SOURCE_WSINK_END: return ftn_sourceWsink_end();
+                // A repeater with no downstream device lists no receiver ID.
+                case FuncList_Indx.NO_RXID_LIST_CHECK: set_checkReceiverId_List(false); return 0;
                 default: return 1;
             }
         }
 
         /// <summary>
         /// Runs one step of the TE sink below a repeater DUT (Repeater_DownFunc_Indx): the 3A/3B
-        /// items are the 1A/1B receiver and repeater tests, the 3C items run the TE as a plain
-        /// receiver (3C-I) or repeater (3C-II) under sink_script_init's script, the rest are the
-        /// side-information handshake helpers. 1 = unknown index.
+        /// items are the 1A/1B receiver and repeater tests (3B with the TE_3B_* topology), the 3C
+        /// items run the TE as a plain receiver (3C-I), as the 1A/1B tests or as a repeater with
+        /// the TE_3C* topology (3C-II), the rest are the side-information handshake helpers.
+        /// 1 = unknown index.
         /// </summary>
         public uint TE_CallRepeaterSinkFunc(uint funcIndx, string excel_file_name, uint otp_num = 0, uint init_call = 1)
         {
@@ -118,13 +126,40 @@ namespace HDCP2xBasic
                 case Repeater_DownFunc_Indx.RepDown_3A_03: return sink_1A_08(excel_file_name, otp_num, init_call);
                 case Repeater_DownFunc_Indx.RepDown_3A_04: return sink_1A_09(excel_file_name, otp_num, init_call);
                 case Repeater_DownFunc_Indx.RepDown_3A_05: return sink_1A_11T1(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3A_05T2: return sink_1A_11T2(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3A_05T3: return sink_1A_11T3(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3A_06: return sink_1A_12(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3A_07T1: return sink_1A_13T1(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3A_07T2: return sink_1A_13T2(excel_file_name, otp_num, init_call);
                 case Repeater_DownFunc_Indx.RepDown_3B_01a:
-                case Repeater_DownFunc_Indx.RepDown_3B_01b: return sink_1B_01(excel_file_name, otp_num, init_call);
-                case Repeater_DownFunc_Indx.RepDown_3B_02: return sink_1B_02(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3B_01b: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_01(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_02: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_02(excel_file_name, otp_num, init_call));
                 case Repeater_DownFunc_Indx.RepDown_3B_03a:
-                case Repeater_DownFunc_Indx.RepDown_3B_03b: return sink_1B_03(excel_file_name, otp_num, init_call);
-                case Repeater_DownFunc_Indx.RepDown_3B_04: return sink_1B_04(excel_file_name, otp_num, init_call);
-                case Repeater_DownFunc_Indx.RepDown_3B_05: return sink_1B_05(excel_file_name, otp_num, init_call);
+                case Repeater_DownFunc_Indx.RepDown_3B_03b: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_03(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_04: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_04(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_05: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_05(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_06: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_09(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_07T0: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_10T0(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3B_07T1: return rep_topology(g_TE_3B_CASCADE_DEPTH, g_TE_3B_DEVICE_COUNT, () => sink_1B_10T1(excel_file_name, otp_num, init_call));
+                // 3C-12..15: HPD dropped after AKE_Init, km, the locality check or ks
+                case Repeater_DownFunc_Indx.RepDown_3C_12: return sink_3C_12(excel_file_name, otp_num, sink_1A_03);
+                case Repeater_DownFunc_Indx.RepDown_3C_13: return sink_3C_12(excel_file_name, otp_num, sink_1A_04);
+                case Repeater_DownFunc_Indx.RepDown_3C_14: return sink_3C_12(excel_file_name, otp_num, sink_1A_05);
+                case Repeater_DownFunc_Indx.RepDown_3C_15: return sink_3C_12(excel_file_name, otp_num, sink_1A_06);
+                // 3C-16, 3C-17: ReceiverID_List withheld, invalid V'
+                case Repeater_DownFunc_Indx.RepDown_3C_16: return rep_topology(g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, () => sink_1B_02(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3C_II_05: return rep_topology(g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, () => sink_1B_03(excel_file_name, otp_num, init_call));
+                // 3C-18..21: DEVICE_COUNT, DEPTH, MAX_DEVS_EXCEEDED, MAX_CASCADE_EXCEEDED
+                case Repeater_DownFunc_Indx.RepDown_3C_II_06: return sink_3C_II_list(excel_file_name, otp_num, g_TE_3C11_CASCADE_DEPTH, g_TE_3C18_DEVICE_COUNT, 0);
+                case Repeater_DownFunc_Indx.RepDown_3C_II_07: return sink_3C_II_list(excel_file_name, otp_num, g_TE_3C19_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, 0);
+                case Repeater_DownFunc_Indx.RepDown_3C_II_08: return sink_3C_II_list(excel_file_name, otp_num, g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, 1);
+                case Repeater_DownFunc_Indx.RepDown_3C_II_09: return sink_3C_II_list(excel_file_name, otp_num, g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, 2);
+                // 3C-23, 3C-24: HDCP2_0_REPEATER_DOWNSTREAM, HDCP1_DEVICE_DOWNSTREAM
+                case Repeater_DownFunc_Indx.RepDown_3C_23: return sink_3C_II(excel_file_name, otp_num, 2);
+                case Repeater_DownFunc_Indx.RepDown_3C_24: return sink_3C_II(excel_file_name, otp_num, 1);
+                // 3C-25T1, 3C-25T2: invalid M', Stream_Ready withheld
+                case Repeater_DownFunc_Indx.RepDown_3C_25T1: return rep_topology(g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, () => sink_1B_10T0(excel_file_name, otp_num, init_call));
+                case Repeater_DownFunc_Indx.RepDown_3C_25T2: return rep_topology(g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT, () => sink_1B_10T1(excel_file_name, otp_num, init_call));
                 case Repeater_DownFunc_Indx.siderx_info_set: return side_rx_info_set(excel_file_name, otp_num, init_call);
                 case Repeater_DownFunc_Indx.reset_side_rx_cr: return reset_side_rx_cr();
                 case Repeater_DownFunc_Indx.run_sink_repeater: sink_script_init(); return run_sink_repeater(excel_file_name, otp_num);
@@ -140,8 +175,7 @@ namespace HDCP2xBasic
             }
             if (indx >= Repeater_DownFunc_Indx.RepDown_3C_II_01a && indx <= Repeater_DownFunc_Indx.RepDown_3C_II_09)
             {
-                sink_script_init();
-                return run_sink_repeater(excel_file_name, otp_num);
+                return sink_3C_II(excel_file_name, otp_num, 0);
             }
             return 1;
         }

@@ -337,11 +337,18 @@ namespace HDCP2xBasic
             {
                 sink_init(excel_file_name, otp_num);
             }
-            lv_REPEATER = 1;
-            lv_CASCADE_DEPTH = g_TE_1B_CASCADE_DEPTH;
-            lv_DEVICE_COUNT = g_TE_1B_DEVICE_COUNT;
-            FXintf.AHB_write_array(sink.ahb_sel, RxCaps_addr + 2, 1, new byte[] { 0x01 });    // REPEATER
+            sink_set_repeater(g_TE_1B_CASCADE_DEPTH, g_TE_1B_DEVICE_COUNT);
             return sink_STEP_1A_01_2(1, 0);
+        }
+        /// <summary>
+        /// The TE sink becomes a repeater with depth and count below it.
+        /// </summary>
+        void sink_set_repeater(uint depth, uint count)
+        {
+            lv_REPEATER = 1;
+            lv_CASCADE_DEPTH = depth;
+            lv_DEVICE_COUNT = count;
+            FXintf.AHB_write_array(sink.ahb_sel, RxCaps_addr + 2, 1, new byte[] { 0x01 });    // REPEATER
         }
         /// <summary>
         /// ReceiverID_List, the DUT's Ack, its Stream_Manage and (ready &gt; 0) Stream_Ready.
@@ -500,6 +507,85 @@ namespace HDCP2xBasic
                 return return_val;
             }
             return sink_irregular_reauth_check(2000 + g_M_timeout_10T2, "Ref-1B-10");
+        }
+    
+        //-------------------------------------------------------
+        // 3A-3C: TE sink below a repeater DUT (TE_CallRepeaterSinkFunc)
+        //-------------------------------------------------------
+        /// <summary>
+        /// Runs a 1B body with the TE repeater's topology of the 3B or 3C settings in place of
+        /// TE_1B_*.
+        /// </summary>
+        uint rep_topology(uint depth, uint count, Func<uint> body)
+        {
+            uint depth_1B = g_TE_1B_CASCADE_DEPTH, count_1B = g_TE_1B_DEVICE_COUNT;
+            g_TE_1B_CASCADE_DEPTH = depth;
+            g_TE_1B_DEVICE_COUNT = count;
+            try
+            {
+                return body();
+            }
+            finally
+            {
+                g_TE_1B_CASCADE_DEPTH = depth_1B;
+                g_TE_1B_DEVICE_COUNT = count_1B;
+            }
+        }
+        /// <summary>
+        /// 3C-12..15: the TE sink as a repeater (TE_3C12_*) drops HPD as the 1A body does; after
+        /// the DUT's restart the authentication goes on to the end as a repeater.
+        /// </summary>
+        uint sink_3C_12(string excel_file_name, uint otp_num, Func<string, uint, uint, uint, uint> sink_1A_disconnect)
+        {
+            uint return_val = 0;
+            sink_init(excel_file_name, otp_num);
+            sink_set_repeater(g_TE_3C12_CASCADE_DEPTH, g_TE_3C12_DEVICE_COUNT);
+            if ((return_val = sink_1A_disconnect(excel_file_name, otp_num, 0, 1)) != 0)
+            {
+                return return_val;
+            }
+            if ((return_val = sink_STEP_1A_01_3(1)) != 0)
+            {
+                return return_val;
+            }
+            return sink_1B_list_stream();
+        }
+        /// <summary>
+        /// 3C-11, 3C-23..25: the TE sink as a repeater (TE_3C11_*) under sink_script_init's
+        /// script. flags sets HDCP2_0_REPEATER_DOWNSTREAM (2) or HDCP1_DEVICE_DOWNSTREAM (1) in its
+        /// RxInfo, and the upstream side then expects the DUT's RxInfo one level and one device
+        /// up with the same flags (the list sets HDCP1_DEVICE_DOWNSTREAM with facsimile keys).
+        /// </summary>
+        uint sink_3C_II(string excel_file_name, uint otp_num, uint flags)
+        {
+            sink_script_init();
+            sink_init(excel_file_name, otp_num);
+            sink_set_repeater(g_TE_3C11_CASCADE_DEPTH, g_TE_3C11_DEVICE_COUNT);
+            lv_PRESENT_HDCP2_0 = (flags >> 1) & 1;
+            lv_PRESENT_HDCP1_X = flags & 1;
+            if (flags != 0)
+            {
+                side_rx_info_set(excel_file_name, (1u << RSI_RXINFO_CHECK) | ((lv_CASCADE_DEPTH + 1) << 9) | ((lv_DEVICE_COUNT + 1) << 4) | flags | ((g_UseTestKey != 0) ? 1u : 0u));
+            }
+            return run_sink_core(0);
+        }
+        /// <summary>
+        /// 3C-18..21: the regular procedure through SKE_Send_Eks, then the list of the TE repeater
+        /// (depth, count; exc 1 sets MAX_DEVS_EXCEEDED, 2 MAX_CASCADE_EXCEEDED) and the check that
+        /// HDCP is disabled.
+        /// </summary>
+        uint sink_3C_II_list(string excel_file_name, uint otp_num, uint depth, uint count, uint exc)
+        {
+            uint return_val = 0;
+            sink_init(excel_file_name, otp_num);
+            sink_set_repeater(depth, count);
+            if ((return_val = sink_STEP_1A_01_2(1, 0)) != 0)
+            {
+                return return_val;
+            }
+            lv_MAX_DEVS_EXCEEDED = exc & 1;
+            lv_MAX_CASCADE_EXCEEDED = exc >> 1;
+            return Send_RepeaterAuth_Send_ReceiverID_List_reauth_check(1);
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Modules.Repeater
 
             // Upstream: the source TE runs one regular authentication with the DUT (AKE_No_Stored_km),
             // as the receiver module's "source_normal_noStored"; DVP_Send_CS runs a whole one with the
-            // repeater's ReceiverID_List checked against the sink TE, DVP_Send_RM the stream management.
+            // repeater's ReceiverID_List checked against the sink TE (stored km where the TE paired).
             UpItemsFunc[] upNormal = new UpItemsFunc[] {
                     new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_AKEINIT_RX, TimeOut = 10000 },
                     new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.READ_AKEINIT_RX, TimeOut = 0 },
@@ -64,37 +64,84 @@ namespace Modules.Repeater
                     new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.FORWARD_LC_INIT_TX, TimeOut = 0 },
                     new UpItemsFunc() { Dir = "rx", Func_Indx = FuncList_Indx.WAIT_SKE_SEND_EKS_RX, TimeOut = 0 }
             };
-            UpItemsFunc[] upStream = new UpItemsFunc[] { new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.DVP_Send_CS, TimeOut = 0 } };
-            UpItemsFunc[] upStreamManage = upStream.Concat(new UpItemsFunc[] { new UpItemsFunc() { Dir = "tx", Func_Indx = FuncList_Indx.DVP_Send_RM, TimeOut = 0 } }).ToArray();
+            Func<FuncList_Indx, UpItemsFunc[]> step = indx => new UpItemsFunc[] { new UpItemsFunc() { Dir = "tx", Func_Indx = indx, TimeOut = 0 } };
+            UpItemsFunc[] upStream = step(FuncList_Indx.DVP_Send_CS);
+            // The downstream authentication fails: after the upstream AKE the source only turns
+            // encryption on (no ReceiverID_List to wait for), and the sink side decides; upNoList
+            // also fails the item when the DUT sends a ReceiverID_List upstream.
+            UpItemsFunc[] upEnd = upNormal.Take(10).Concat(step(FuncList_Indx.SOURCE_WSINK_END)).ToArray();
+            UpItemsFunc[] upNoList = step(FuncList_Indx.SET_CHECK_NOT_RCVLIST).Concat(upEnd).ToArray();
+            UpItemsFunc[] parallel = step(FuncList_Indx.SET_SMNG_PARALLEL);
 
-            // Each item runs the downstream step that names its test (3A/3B: the sink TE as the 1A/1B
-            // receiver or repeater test, 3C-I: a plain receiver, 3C-II: a repeater). Items whose test
-            // no step names (the parents, 3A-05T2 to 3A-07, 3B-06, 3B-07, 3C-02, 3C-03, 3C-08 to 3C-10,
-            // 3C-12 on) get no entry, and both runners skip them. OTP selects the sink TE's receiver
-            // certificate: "1" is the receiver not connected before.
-            string[] itemNames = { "3A-01", "3A-02", "3A-03", "3A-04", "3A-05T1", "3B-01", "3B-02", "3B-03", "3B-04", "3B-05",
-                                   "3C-01", "3C-01-1", "3C-01-2", "3C-01-3", "3C-01-4", "3C-04", "3C-05", "3C-06", "3C-07", "3C-11" };
-            Repeater_DownFunc_Indx[] downSteps = { Repeater_DownFunc_Indx.RepDown_3A_01, Repeater_DownFunc_Indx.RepDown_3A_02,
-                Repeater_DownFunc_Indx.RepDown_3A_03, Repeater_DownFunc_Indx.RepDown_3A_04, Repeater_DownFunc_Indx.RepDown_3A_05,
-                Repeater_DownFunc_Indx.RepDown_3B_01a, Repeater_DownFunc_Indx.RepDown_3B_02, Repeater_DownFunc_Indx.RepDown_3B_03a,
-                Repeater_DownFunc_Indx.RepDown_3B_04, Repeater_DownFunc_Indx.RepDown_3B_05,
-                Repeater_DownFunc_Indx.RepDown_3C_I_01a, Repeater_DownFunc_Indx.RepDown_3C_I_01b, Repeater_DownFunc_Indx.RepDown_3C_I_01c,
-                Repeater_DownFunc_Indx.RepDown_3C_I_01d, Repeater_DownFunc_Indx.RepDown_3C_I_01e, Repeater_DownFunc_Indx.RepDown_3C_I_04,
-                Repeater_DownFunc_Indx.RepDown_3C_I_05, Repeater_DownFunc_Indx.RepDown_3C_I_06, Repeater_DownFunc_Indx.RepDown_3C_I_07,
-                Repeater_DownFunc_Indx.RepDown_3C_II_01a };
-            for (int indx = 0; indx < itemNames.Length; indx++)
+            // Each item first sets the side information that the source checks the DUT's RxInfo
+            // against (OTP: RX_SIDE_INFO, "0" no check), then runs the downstream step that names
+            // its test. OTP selects the sink TE's receiver certificate: "1" is the receiver not
+            // connected before.
+            Action<string, UpItemsFunc[], string, Repeater_DownFunc_Indx, string> item = (name, up, sideInfo, down, otp) =>
             {
-                DownItemFunc[itemNames[indx]] = new DownItemsFunc[] {
-                    new DownItemsFunc() { Dir = "rx", Func_Indx = downSteps[indx], OTP = itemNames[indx] == "3A-02" ? "1" : "0" } };
-                UpItemFunc[itemNames[indx]] = itemNames[indx].StartsWith("3C-01-") ? upStreamManage : itemNames[indx].StartsWith("3C") ? upStream : upNormal;
-            }
+                DownItemFunc[name] = new DownItemsFunc[] {
+                    new DownItemsFunc() { Dir = "rx", Func_Indx = Repeater_DownFunc_Indx.siderx_info_set, OTP = sideInfo },
+                    new DownItemsFunc() { Dir = "rx", Func_Indx = down, OTP = otp } };
+                UpItemFunc[name] = up;
+            };
+            item("3A-01", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3A_01, "0");
+            item("3A-02", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3A_02, "1");
+            item("3A-03", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_03, "0");
+            item("3A-04", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_04, "0");
+            item("3A-05T1", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_05, "0");
+            item("3A-05T2", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_05T2, "0");
+            item("3A-05T3", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_05T3, "1");
+            item("3A-06", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_06, "1");
+            item("3A-07T1", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_07T1, "0");
+            item("3A-07T2", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3A_07T2, "0");
+            item("3B-01", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3B_01a, "0");
+            item("3B-02", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3B_02, "0");
+            item("3B-03", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3B_03a, "0");
+            item("3B-04", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3B_04, "0");
+            item("3B-05", upEnd, "0", Repeater_DownFunc_Indx.RepDown_3B_05, "0");
+            // 3B-06, 3B-07: the DUT needs the upstream stream management to send its own.
+            item("3B-06", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3B_06, "0");
+            item("3B-07T0", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3B_07T0, "0");
+            item("3B-07T1", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3B_07T1, "0");
+            // 3C-01-1/-2 are not previously connected (AKE_No_Stored_km), -2 and -4 parallel.
+            item("3C-01", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_I_01a, "0");
+            item("3C-01-1", upNormal, "0", Repeater_DownFunc_Indx.RepDown_3C_I_01b, "0");
+            item("3C-01-2", parallel.Concat(upNormal).ToArray(), "0", Repeater_DownFunc_Indx.RepDown_3C_I_01c, "0");
+            item("3C-01-3", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_I_01d, "0");
+            item("3C-01-4", parallel.Concat(upStream).ToArray(), "0", Repeater_DownFunc_Indx.RepDown_3C_I_01e, "0");
             // 3C-04 to 3C-07: the source TE starts a new authentication after AKE_Init, during the
             // locality check (the abandoned L' dropped), after SKE_Send_Eks and during link
             // synchronization.
-            UpItemFunc["3C-04"] = upNormal.Take(3).Concat(upStream).ToArray();
-            UpItemFunc["3C-05"] = upNormal.Take(8).Concat(new UpItemsFunc[] { new UpItemsFunc() { Dir = "check", Func_Indx = FuncList_Indx.CHECK_DUMP_STATUS, TimeOut = 0 } }).Concat(upStream).ToArray();
-            UpItemFunc["3C-06"] = upNormal.Take(10).Concat(upStream).ToArray();
-            UpItemFunc["3C-07"] = upNormal.Concat(upStream).ToArray();
+            item("3C-04", upNormal.Take(3).Concat(upStream).ToArray(), "0", Repeater_DownFunc_Indx.RepDown_3C_I_04, "0");
+            item("3C-05", upNormal.Take(8).Concat(new UpItemsFunc[] { new UpItemsFunc() { Dir = "check", Func_Indx = FuncList_Indx.CHECK_DUMP_STATUS, TimeOut = 0 } }).Concat(upStream).ToArray(),
+                "0", Repeater_DownFunc_Indx.RepDown_3C_I_05, "0");
+            item("3C-06", upNormal.Take(10).Concat(upStream).ToArray(), "0", Repeater_DownFunc_Indx.RepDown_3C_I_06, "0");
+            item("3C-07", upNormal.Concat(upStream).ToArray(), "0", Repeater_DownFunc_Indx.RepDown_3C_I_07, "0");
+            // 3C-08 to 3C-10: the 3A irregular tests below the DUT.
+            item("3C-08", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3A_04, "0");
+            item("3C-09-1", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3A_05, "0");
+            item("3C-09-2", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3A_05T2, "0");
+            item("3C-10-1", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3A_07T1, "0");
+            item("3C-10-2", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3A_07T2, "0");
+            item("3C-11", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_II_01a, "0");
+            item("3C-12", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_12, "0");
+            item("3C-13", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_13, "0");
+            item("3C-14", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_14, "0");
+            item("3C-15", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_15, "0");
+            item("3C-16", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3C_16, "0");
+            item("3C-17", upNoList, "0", Repeater_DownFunc_Indx.RepDown_3C_II_05, "0");
+            // 3C-18 to 3C-21: the DUT's RxInfo must carry MAX_DEVS_EXCEEDED (6000) or
+            // MAX_CASCADE_EXCEEDED (28000); 3C-22: RxInfo 0 (1000).
+            item("3C-18", upStream, "6000", Repeater_DownFunc_Indx.RepDown_3C_II_06, "0");
+            item("3C-19", upStream, "28000", Repeater_DownFunc_Indx.RepDown_3C_II_07, "0");
+            item("3C-20", upStream, "6000", Repeater_DownFunc_Indx.RepDown_3C_II_08, "0");
+            item("3C-21", upStream, "28000", Repeater_DownFunc_Indx.RepDown_3C_II_09, "0");
+            item("3C-22", step(FuncList_Indx.NO_RXID_LIST_CHECK).Concat(upStream).ToArray(), "1000", Repeater_DownFunc_Indx.sink_hdmi_disconnected, "0");
+            item("3C-23", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_23, "0");
+            item("3C-24", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_24, "0");
+            item("3C-25T0", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_II_01b, "0");
+            item("3C-25T1", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_25T1, "0");
+            item("3C-25T2", upStream, "0", Repeater_DownFunc_Indx.RepDown_3C_25T2, "0");
             // UpItemsInter stays 0 for every item: one pass through its list.
         }
 

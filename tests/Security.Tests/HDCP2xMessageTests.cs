@@ -173,4 +173,17 @@ public class HDCP2xMessageTests
         Assert.Equal(hdcp2xTE_core.RESET | rx_done_ready, board.wregRead(core.extsource.regbase + hdcp2xTE_core.SIDE_INFO_CR));
         Assert.Equal(1u, core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.repeater_DownFunc_Max, "", 0, 1));
     }
+
+    [Fact]
+    public void RepeaterUpstreamStepsSetTheChecksOfTheirItems()
+    {
+        var (board, core) = Core();
+        core.set_checkReceiverId_List(true);
+        foreach (var step in new[] { FuncList_Indx.SET_CHECK_NOT_RCVLIST, FuncList_Indx.SET_SMNG_PARALLEL, FuncList_Indx.NO_RXID_LIST_CHECK })
+            Assert.Equal(0u, core.TE_CallSourceFunc((uint)step, "tx", core.source, 0));
+
+        Assert.Equal(1u, (uint)core.GetType().GetField("lv_check_not_RCVList", Any).GetValue(core));
+        Assert.Equal(1u, (uint)core.GetType().GetField("lv_smng_parallel", Any).GetValue(core));
+        Assert.False((bool)core.GetType().GetField("bCheckReceiverId_List", Any).GetValue(core));
+    }
 }
