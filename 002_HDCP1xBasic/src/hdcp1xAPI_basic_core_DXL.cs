@@ -37,8 +37,9 @@ namespace HDCP1xBasic {
         }
 
         /// <summary>
-        /// Always returns 0. The AUTH-done wait runs for every dir, including values that are
-        /// neither "tx" nor "rx".
+        /// Always returns 0 in the 1.x build. The AUTH-done wait runs for every dir, including values
+        /// that are neither "tx" nor "rx"; in the 2.x build it checks REAUTH_REQ and HPD while
+        /// g_check_reauth_hpd is 1 and returns the wait's result.
         /// </summary>
         public uint HDCP_EN(string dir, devstruct dev, uint wait_time = 0){
             if(g_verbose != 0){
@@ -52,8 +53,12 @@ namespace HDCP1xBasic {
             }else if(dir == "rx"){
                 hdcp_enable( dev, wait_time);
             }
+#if HDCP2X
+            return wait_ms( dev, g_AUTH_done_time, g_check_reauth_hpd);
+#else
             wait_ms( dev, g_AUTH_done_time);
             return tmp;
+#endif
         }
 
 enum ActionInd{
@@ -176,9 +181,10 @@ VpH4EndAddr =0x33,
         /// <summary>
         /// Waits for a message header and checks its ID against the candidates in msg, which holds
         /// message indices or "". An empty msg skips the check; otherwise bit 1 of the result is
-        /// set when nothing matches.
+        /// set when nothing matches. With compare_rxmsg_header 0 the ID is only read and returned,
+        /// and a timeout is reported as "Message not received".
         /// </summary>
-        public uint rx_msg_header(ArrayList msg, ref uint recevied_msg_id, devstruct dev,  double time_out = 10000, uint tag_no_change = 0, uint check_rx_done_flag = 1){
+        public uint rx_msg_header(ArrayList msg, ref uint recevied_msg_id, devstruct dev,  double time_out = 10000, uint tag_no_change = 1, uint check_rx_done_flag = 1, uint compare_rxmsg_header = 1){
 
             double time_start = get_time_ms(dev,REAL_TIME_ADDR);
             uint result=0;
@@ -186,7 +192,7 @@ VpH4EndAddr =0x33,
             // The caller's check_rx_done_flag is always overridden here, so the external rx-done
             // source is never enabled from this method.
             check_rx_done_flag = 0;
-            if(msg.Count >= 1){
+            if(msg.Count >= 1 && compare_rxmsg_header != 0){
                 wrong_msg_header = 1;
             }
 

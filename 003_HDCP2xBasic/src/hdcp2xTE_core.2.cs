@@ -79,7 +79,7 @@ namespace HDCP2xBasic
                 received_msgID = 0;//HDCP out of RESET
                 // Waits up to g_time_out for the next header. A timeout or receive error finishes
                 // the sink with that error.
-                return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_time_out, 1);
+                return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_time_out);
                 if (return_val != 0)
                 {
                     sink_done(return_val);
@@ -485,12 +485,12 @@ namespace HDCP2xBasic
             // it is cleared and the receiver waits once more for AKE_Init.
             ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Init };
             uint received_msgID = 0;
-            uint res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out, 1);    //AKE_Init
+            uint res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out);    //AKE_Init
             if (received_msgID == msg_id[16])
             {
                 rx_msg_header_clear(sink);
                 received_msgID = 0;
-                res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out, 1);    //AKE_Init
+                res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out);    //AKE_Init
             }
             // A receive error and a wrong message ID both give the same Ref-1A-1 failure.
             if (res_receive != 0 || received_msgID != msg_id[2])    //AKE_Init
@@ -516,7 +516,7 @@ namespace HDCP2xBasic
             hdcp_set_REAUTH_REQ(sink);
             ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Init };
             uint received_msgID = 0;
-            uint result = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_time_out, 1);    //AKE_Init
+            uint result = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_time_out);    //AKE_Init
             if (result != 0 || received_msgID != msg_id[2])
             {
                 return_val = 1;
@@ -646,7 +646,7 @@ namespace HDCP2xBasic
                 if (g_TE_ALLOW_NOT_StoredKm != 0)
                 {
                     ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Stored_km, msg_indx.AKE_No_Stored_km, msg_indx.AKE_Init };
-                    return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_AKE_Stored_km_receive_time, 1);
+                    return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_AKE_Stored_km_receive_time);
                     if (return_val != 0)
                     {
                         return return_val;
@@ -688,7 +688,7 @@ namespace HDCP2xBasic
                 else
                 {
                     ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Stored_km, msg_indx.AKE_Init };
-                    return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_AKE_Stored_km_receive_time, 1);
+                    return_val = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_AKE_Stored_km_receive_time);
                     if (return_val != 0)
                     {
                         return return_val;

@@ -640,7 +640,7 @@ namespace HDCP2xBasic
             // so far.
             while ((get_time_ms(source, REAL_TIME_ADDR) - cur_tick_time) < 3000)
             {
-                rst = rx_msg_header(msg_kind_list, ref msg_cnt, source, g_RepeaterAuth_Send_ReceiverID_List_receive_time,0, 0);
+                rst = rx_msg_header(msg_kind_list, ref msg_cnt, source, g_RepeaterAuth_Send_ReceiverID_List_receive_time,0, 0,0);
                 if (rst == 0)
                 {
                     if (msg_cnt == msg_id[(int)msg_indx.RepeaterAuth_Send_ReceiverID_List])
@@ -796,7 +796,7 @@ namespace HDCP2xBasic
                 // Either Stream_Ready or an unsolicited ReceiverID_List may arrive first. If the
                 // list comes first, it is handled and rxid_flag is set, and then Stream_Ready is
                 // awaited again.
-                if ((rst = rx_msg_header(msg_list1, ref rtt, source, g_RepeaterAuth_Stream_Ready_receive_time, 1, 1)) != 0)
+                if ((rst = rx_msg_header(msg_list1, ref rtt, source, g_RepeaterAuth_Stream_Ready_receive_time, 1, 1,0)) != 0)
                 {
                     return rst;
                 }
@@ -812,7 +812,7 @@ namespace HDCP2xBasic
                         }
                         rxid_flag = 1;
                         ArrayList msg_list = new ArrayList() { msg_indx.RepeaterAuth_Stream_Ready };
-                        if ((rst = rx_msg_header(msg_list, ref rtt, source, g_RepeaterAuth_Stream_Ready_receive_time, 1, 1)) != 0)
+                        if ((rst = rx_msg_header(msg_list, ref rtt, source, g_RepeaterAuth_Stream_Ready_receive_time, 1, 1,0)) != 0)
                         {
                             return rst;
                         }
