@@ -400,8 +400,7 @@ VpH4EndAddr =0x33,
 //============================================================================================
         public uint print_result(string des) {
             // In realtime mode, text held in g_result_buf is written ahead of des. The buffer is
-            // emptied only when a file is open, so without a file the held text is repeated to the
-            // window on every call.
+            // emptied once the window or a file has taken it.
             if (g_realtime_log) {
                 if (s_logwin != null) {
                     // Invoke blocks until the UI thread appends the text, so calling from the UI
@@ -410,8 +409,8 @@ VpH4EndAddr =0x33,
                 }
                 if (RESULT_FILE != null) {
                     RESULT_FILE.Write(g_result_buf + des);
-                    g_result_buf = "";
                 }
+                if (s_logwin != null || RESULT_FILE != null) g_result_buf = "";
             } else {
                 // Without realtime logging, all output is held in memory until a later realtime
                 // call writes it.
@@ -455,8 +454,8 @@ VpH4EndAddr =0x33,
                 }
                 if (LOG_FILE != null) {
                     LOG_FILE.Write(g_result_buf +des);
-                    g_result_buf = "";
                 }
+                if (s_logwin != null || LOG_FILE != null) g_result_buf = "";
             } else {
                 g_result_buf += des;
             }
@@ -686,7 +685,7 @@ VpH4EndAddr =0x33,
                     // The post-increment compares the count before it is raised, so the early
                     // return happens on the third change, with step equal to 3.
                     if (step++ > 1) {
-                        print_log(String.Format("HDCP Encryption is changed more than one time({0})\r\n", step + 1));
+                        print_log(String.Format("HDCP Encryption is changed more than one time({0})\r\n", step));
                         // The early return skips the HPD write and returns 0 as the previous
                         // encryption state.
                         return 0;

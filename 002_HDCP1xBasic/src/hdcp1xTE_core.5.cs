@@ -22,9 +22,6 @@ namespace HDCP1xBasic
         public uint TE_CallRepeaterSinkFunc(uint funcIndx, string excel_file_name, uint otp_num = 0, uint init_call = 1)
         {
             uint res = 0;
-            // Every call, including an unknown index, first zeroes the whole inter-board handshake
-            // register, so no flag from an earlier run survives into this one.
-            FXintf.wregWrite(ext_source_inter_board_addr, 0);
 
             switch (funcIndx)
             {
@@ -552,7 +549,7 @@ namespace HDCP1xBasic
             if (g_mode == "source")
             {
                 byte[] ar_read = new byte[312];
-                FileStream fs = File.OpenRead(file_name);
+                FileStream fs = File.Exists(file_name) ? File.OpenRead(file_name) : null;
                 if (fs == null)
                 {
                     print_result("Open file error!\n");

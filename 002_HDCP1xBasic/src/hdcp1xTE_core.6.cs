@@ -807,22 +807,21 @@ namespace HDCP1xBasic {
 
         }
 
-        public void wait_side_rx_done_clear() {
+        public UInt32 wait_side_rx_done_clear() {
             double start_time = get_time_ms(sink, REAL_TIME_ADDR);
             while ((FXintf.wregRead(extsource.regbase + SIDE_INFO_CR) >> (int)SIC_RX_DONE & 1) == 1) {
-                // After 15 s on the sink's clock, this logs an error and returns. The caller gets
-                // no error code.
+                // After 15 s on the sink's clock, this logs an error and returns Error_time_check.
                 if (get_time_ms(sink, REAL_TIME_ADDR) - start_time > 15000) {
                     print_result(String.Format("Error: (Time out){0} ({1})\r\n", MethodBase.GetCurrentMethod().Name, 15000));
-                    return;
+                    return Error_time_check;
                 }
             }
+            return 0;
         }
 
         public UInt32 side_rx_done() {
             set_side_rx_done();
-            wait_side_rx_done_clear();
-            return 0;
+            return wait_side_rx_done_clear();
         }
 
         public UInt32 ftn_wait_sink_ready() {

@@ -91,7 +91,7 @@ namespace HDCP2xBasic
                 if (iterate > 40)
                 {
                     print_log(string.Format("Error: iteration exceeded {0}\r\n", iterate - 1));
-                    return Error_time_check;
+                    return sink_done(Error_time_check);
                 }
                 print_log(string.Format("{1,-4}iteration = {0}\r\n", iterate, ""));
                 // Taken right after the header arrives, so the time checks below use arrival time,
@@ -714,9 +714,9 @@ namespace HDCP2xBasic
                         }
                         continue;
                     }
-                    // Any other ID, including an AKE_Init over the limit, leaves the loop without
-                    // an error.
-                    break;
+                    // Any other ID, including an AKE_Init over the limit, fails the item as the
+                    // branch above does.
+                    return Error_sink_test;
                 }
             }
             if (sub_call > 0)

@@ -89,15 +89,24 @@ namespace HTMLReportEngine14
         public int MaxTrialCnt
         {
             get { return _maxtrialcnt; }
-            set { _maxtrialcnt = value; }
+            set
+            {
+                // A raised maximum gets new empty slots, so AddTrial and RevertTrial stay inside
+                // the array.
+                int oldLength = _trial.Length;
+                if (value > oldLength)
+                    System.Array.Resize(ref _trial, value);
+                for (int i = oldLength; i < value; i++)
+                    _trial[i] = new _TrialStruct();
+                _maxtrialcnt = value;
+            }
         }
 
         public bool AddTrial(_Test_Result testresult, string logfile, string logfileEx)
         {
-            // Refuses once the count plus one reaches the maximum, so at most maxtrial_count minus
-            // one attempts are stored; with a maximum of 3, two attempts fit and the third returns
-            // false.
-            if (_trialcnt + 1 >= _maxtrialcnt)
+            // Refuses once the count reaches the maximum, so at most maxtrial_count attempts are
+            // stored; with a maximum of 3, the fourth returns false.
+            if (_trialcnt >= _maxtrialcnt)
                 return false;
 
             _trial[_trialcnt].TestResult = testresult;

@@ -35,7 +35,7 @@ public class HDCP1xDispatchTests
     }
 
     [Fact]
-    public void RepeaterSinkDispatcherRunsTheSideReadyItemAfterClearingTheHandshake()
+    public void RepeaterSinkDispatcherRunsTheSideReadyItemAndLeavesTheHandshakeToTheOtherSide()
     {
         var board = new FX2intf();
         var core = Core(board);
@@ -43,7 +43,7 @@ public class HDCP1xDispatchTests
 
         Assert.Equal(0u, core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.set_side_rx_ready, "", 0, 1));
 
-        Assert.Equal(0u, board.wregRead(hdcp1xTE_core.ext_source_inter_board_addr));
+        Assert.Equal(hdcp1xTE_core.source_test_done, board.wregRead(hdcp1xTE_core.ext_source_inter_board_addr));
         Assert.Equal(hdcp1xTE_core.SET | 1u << hdcp1xTE_core.SIC_RX_READY, board.wregRead(0x5000 + hdcp1xTE_core.SIDE_INFO_CR));
         Assert.Equal(1u, core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.repeater_DownFunc_Max, "", 0, 1));
     }

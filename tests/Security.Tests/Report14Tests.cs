@@ -82,17 +82,30 @@ namespace Security.Tests
         }
 
         [Fact]
-        public void AnItemAddedWithTwentyTrialsKeepsNineteen()
+        public void AnItemAddedWithTwentyTrialsKeepsTwenty()
         {
             report.AddTestItem(0x30A, "1B-01b", "desc 1B-01b", 20);
-            for (int j = 1; j <= 19; j++)
+            for (int j = 1; j <= 20; j++)
                 Assert.True(report.AddTestTrial(0x30A, _Test_Result._Pass, "1B-01b_" + j + ".txt", null));
-            Assert.False(report.AddTestTrial(0x30A, _Test_Result._Pass, "1B-01b_20.txt", null));
+            Assert.False(report.AddTestTrial(0x30A, _Test_Result._Pass, "1B-01b_21.txt", null));
             Row(0x30A, "1B-01b", "Passed");
 
             string html = Save(new hdcp1xTE_core());
-            Assert.Equal(19, Regex.Matches(html, "<li>").Count);
-            Assert.DoesNotContain("1B-01b_20.txt", html);
+            Assert.Equal(20, Regex.Matches(html, "<li>").Count);
+            Assert.DoesNotContain("1B-01b_21.txt", html);
+        }
+
+        [Fact]
+        public void ARaisedMaximumStoresAndRevertsTheExtraTrials()
+        {
+            _TestItem item = new _TestItem("1A-01", "desc 1A-01", 1);
+            Assert.True(item.AddTrial(_Test_Result._Pass, "1A-01_1.txt", null));
+            item.MaxTrialCnt = 2;
+
+            Assert.True(item.AddTrial(_Test_Result._Fail, "1A-01_2.txt", null));
+            Assert.Equal("1A-01_2.txt", item.GetTrial(1).LogFile);
+            Assert.True(item.RevertTrial());
+            Assert.Null(item.GetTrial(0));
         }
     }
 }
