@@ -545,7 +545,7 @@ namespace Modules.Receiver
                     // results shown never mix two runs.
                     for (int i = 0; i < InitTestItems.Length; i++)
                     {
-                        if (InitTestItems[i].IsSelected == true)
+                        if (InitTestItems[i].IsSelected == true || InitTestItems[i].IsSelected == null)
                         {
                             NavigationView.SetResult(i, null);
                             InitTestItems[i].TestResult = "Incomplete";

@@ -495,7 +495,7 @@ namespace Modules.Repeater
                                     // 0 instead of aborting. Any other nonzero code ends the pass
                                     // through the list with k left on the failing step.
                                     if (error == err)
-                                        k = 0;
+                                        k = -1;
                                     else
                                         break;
                                 }

@@ -1337,6 +1337,8 @@ namespace Modules.Repeater14
         public static uint run_repeater_source(string dut, uint special_mode = 0)
         {
             g_SourceEnd = false;
+            // No sink trial is posted yet in this run: the source waits for the sink's first one.
+            sinktestitem = -1;
             // The log box is only cleared when this runs on a worker thread. When it runs on the
             // UI thread, the earlier contents stay.
             if (Thread.CurrentThread != ((RichTextBox)Log_ExtWin).Dispatcher.Thread)
@@ -1549,13 +1551,13 @@ namespace Modules.Repeater14
                                 }
 
                                 // A nonzero return ends the function list, except for
-                                // err_vside_waiting_limit (0x08 on this side). That value resets
-                                // funcIndex instead of breaking out.
+                                // err_vside_waiting_limit (0x08 on this side). That value restarts
+                                // the list at its first function instead of breaking out.
                                 if (ret > 0)
                                 {
                                     if (ret == err_vside_waiting_limit)
                                     {
-                                        funcIndex = 0;
+                                        funcIndex = -1;
                                     }
                                     else
                                     {

@@ -66,10 +66,10 @@ namespace Modules.Receiver.Views
              // have already run by this point.
              if (ReceiverModule.CheckExistDirectory()) return;
 
-             // Start a new worker only when none exists or the last one has ended. Only the
-             // Background state is reported as still running, so a thread in any other state gets
-             // neither a new start nor a warning.
-             if (thrd == null || thrd.ThreadState == System.Threading.ThreadState.Stopped || thrd.ThreadState == System.Threading.ThreadState.Aborted)
+             // Start a new worker only when none exists or the last one has ended. A background
+             // thread's state carries the Background flag beside the others (running, waiting,
+             // stopped), so each flag is tested on its own and a live worker gets the warning.
+             if (thrd == null || (thrd.ThreadState & System.Threading.ThreadState.Stopped) != 0 || (thrd.ThreadState & System.Threading.ThreadState.Aborted) != 0)
              {
                  thrd = new Thread(new ThreadStart(ThreadFunc));
                  // As a background thread it never keeps the process alive; closing the
@@ -77,7 +77,7 @@ namespace Modules.Receiver.Views
                  thrd.IsBackground = true;
                  thrd.Start();
              }
-             else if (thrd.ThreadState == System.Threading.ThreadState.Background)
+             else if ((thrd.ThreadState & System.Threading.ThreadState.Background) != 0)
              {
                  Xceed.Wpf.Toolkit.MessageBox.Show(null, "BackThread is still running, pleas abort it first!!", "Warning");
              }
@@ -205,9 +205,9 @@ namespace Modules.Receiver.Views
                         if (hdcpSubkey != null)
                         {
                             path = hdcpSubkey.GetValue("ReceiverLogPath", "").ToString();
+                            hdcpSubkey.Close();
                         }
-                        // Only the root key is closed here; the subkeys that were opened are not
-                        // disposed.
+                        software.Close();
                         rk.Close();
                         if ((path != null) && (System.IO.Directory.Exists(path)))                     
                              TE_Core.SetLogPath(path);
@@ -236,6 +236,8 @@ namespace Modules.Receiver.Views
                                 hdcpSubkey = software.CreateSubKey("HDCP");
                             }
                             hdcpSubkey.SetValue("ReceiverLogPath", emptyDir);
+                            hdcpSubkey.Close();
+                            software.Close();
                             rk.Close();
                             TE_Core.SetLogPath(emptyDir);
                         }                       

@@ -111,9 +111,11 @@ namespace Modules.Repeater.Views
                     RegistryKey key_software = reg_user.OpenSubKey("SOFTWARE");
                     RegistryKey key_hdmi = key_software.OpenSubKey("HDCP");
                     if (key_hdmi != null)
+                    {
                         ret = key_hdmi.GetValue("RepeaterLogPath", "").ToString();
-                    // Only the root handle is closed here. The subkeys opened above are not closed
-                    // explicitly.
+                        key_hdmi.Close();
+                    }
+                    key_software.Close();
                     reg_user.Close();
 
                     if (ret != null)
@@ -153,6 +155,8 @@ namespace Modules.Repeater.Views
                         // The path is persisted first and then pushed to both cores, so the next
                         // session starts with the same folder.
                         key_repeater.SetValue("RepeaterLogPath", value);
+                        key_repeater.Close();
+                        key_software.Close();
                         reg_user.Close();
                         if (SinkTE_Core != null)
                         {
@@ -252,14 +256,15 @@ namespace Modules.Repeater.Views
                     {
                         SinkTE_Core.Set_DEVICE((uint)value);
                     }
+                    // For any non-HDMI device the internal pattern generator is forced to 1
+                    // (E_480p), both in the stored settings and on the source core. The sink
+                    // core is not given this VPG_EN until VPG_EN is next read or set.
+                    if (_Settings.DEVICE != 0)
+                        _Settings.VPG_EN = 1;
                     if (SourceTE_Core != null)
                     {
-                        // For any non-HDMI device the internal pattern generator is forced to 1
-                        // (E_480p), both in the stored settings and on the source core. The sink
-                        // core is not given this VPG_EN until VPG_EN is next read or set.
                         if (_Settings.DEVICE != 0)
                         {
-                            _Settings.VPG_EN = 1;
                             SourceTE_Core.Set_VPG_EN(1);
                         }
                         // The device is sent to the source only after VPG_EN has been set, so the
@@ -2029,27 +2034,28 @@ namespace Modules.Repeater.Views
 
 
             // A new source thread is created only if there is none or the last one has ended.
-            // Background threads are used so they do not keep the process alive at exit.
-            if (source_thrd == null || source_thrd.ThreadState == ThreadState.Stopped || source_thrd.ThreadState == ThreadState.Aborted)
+            // Background threads are used so they do not keep the process alive at exit; their
+            // state carries the Background flag beside the others, so each flag is tested alone.
+            if (source_thrd == null || (source_thrd.ThreadState & ThreadState.Stopped) != 0 || (source_thrd.ThreadState & ThreadState.Aborted) != 0)
             {
                 source_thrd = new Thread(SourceThreadFunc);
                 source_thrd.IsBackground = true;
                 source_thrd.Start();
             }
-            else if (source_thrd.ThreadState == ThreadState.Background)
+            else if ((source_thrd.ThreadState & ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show("Repeater Source BackThread is still running, pleas abort it first!!", "Warning");
             }
 
             // The sink thread is handled on its own, so a running source thread does not stop a
             // sink thread from starting, and the reverse.
-            if (sink_thrd == null || sink_thrd.ThreadState == ThreadState.Stopped || sink_thrd.ThreadState == ThreadState.Aborted)
+            if (sink_thrd == null || (sink_thrd.ThreadState & ThreadState.Stopped) != 0 || (sink_thrd.ThreadState & ThreadState.Aborted) != 0)
             {
                 sink_thrd = new Thread(SinkThreadFunc);
                 sink_thrd.IsBackground = true;
                 sink_thrd.Start();
             }
-            else if (sink_thrd.ThreadState == ThreadState.Background)
+            else if ((sink_thrd.ThreadState & ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show("Repeater Sink BackThread is still running, pleas abort it first!!", "Warning");
             }

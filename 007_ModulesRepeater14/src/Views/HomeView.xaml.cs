@@ -66,7 +66,11 @@ namespace Modules.Repeater14.Views
                     Microsoft.Win32.RegistryKey rk2 = rk1.OpenSubKey("SOFTWARE");
                     Microsoft.Win32.RegistryKey rk3 = rk2.OpenSubKey("HDCP");
                     if (rk3 != null)
+                    {
                         LogP = rk3.GetValue("Repeater14LogPath", "").ToString();
+                        rk3.Close();
+                    }
+                    rk2.Close();
                     rk1.Close();
                     if (LogP != null && System.IO.Directory.Exists(LogP))
                     {
@@ -93,6 +97,8 @@ namespace Modules.Repeater14.Views
                             rk3 = rk2.CreateSubKey("HDCP");
                         }
                         rk3.SetValue("Repeater14LogPath", value);
+                        rk3.Close();
+                        rk2.Close();
                         rk1.Close();
                         if (SinkTE_Core != null)
                             SinkTE_Core.SetLogPath(value);
@@ -577,25 +583,27 @@ namespace Modules.Repeater14.Views
             if (RepeaterModule14.CheckExistDirectory())
                 return;
 
-            // One source and one sink thread; a new one starts only when the last has ended.
-            if (source_thrd == null || source_thrd.ThreadState == System.Threading.ThreadState.Stopped || source_thrd.ThreadState == System.Threading.ThreadState.Aborted)
+            // One source and one sink thread; a new one starts only when the last has ended. A
+            // background thread's state carries the Background flag beside the others, so each
+            // flag is tested on its own.
+            if (source_thrd == null || (source_thrd.ThreadState & System.Threading.ThreadState.Stopped) != 0 || (source_thrd.ThreadState & System.Threading.ThreadState.Aborted) != 0)
             {
                 source_thrd = new Thread(SourceThreadFunc);
                 source_thrd.IsBackground = true;
                 source_thrd.Start();
             }
-            else if (source_thrd.ThreadState == System.Threading.ThreadState.Background)
+            else if ((source_thrd.ThreadState & System.Threading.ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(null, "Repeater Source BackThread is still running, pleas abort it first!!", "Warning");
             }
 
-            if (sink_thrd == null || sink_thrd.ThreadState == System.Threading.ThreadState.Stopped || sink_thrd.ThreadState == System.Threading.ThreadState.Aborted)
+            if (sink_thrd == null || (sink_thrd.ThreadState & System.Threading.ThreadState.Stopped) != 0 || (sink_thrd.ThreadState & System.Threading.ThreadState.Aborted) != 0)
             {
                 sink_thrd = new Thread(SinkThreadFunc);
                 sink_thrd.IsBackground = true;
                 sink_thrd.Start();
             }
-            else if (sink_thrd.ThreadState == System.Threading.ThreadState.Background)
+            else if ((sink_thrd.ThreadState & System.Threading.ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(null, "Repeater Sink BackThread is still running, pleas abort it first!!", "Warning");
             }

@@ -32,8 +32,7 @@ namespace Modules.Transmitter.Views
             // so this check always passes.
             if (_Settings == null)
             _Settings = new Configure_Settings(0);
-            // TE_Core may be null here. Every member that uses it checks for null first, except
-            // the LogPath getter.
+            // TE_Core may be null here. Every member that uses it checks for null first.
             TE_Core = TransmitterModule.Get_TECore();
             TransmitterModule.SettingInfo(_Settings.GetSettingsInfo(1));
             TransmitterModule.SetIsGenerateReport(_Settings.IsGenerateReport());
@@ -60,13 +59,15 @@ namespace Modules.Transmitter.Views
                     RegistryKey HDCP = RgKeyUSERName.OpenSubKey("SOFTWARE");
                     RegistryKey NameLocalMachine = HDCP.OpenSubKey("HDCP");
                     if (NameLocalMachine != null)
+                    {
                         LogPath = NameLocalMachine.GetValue("TransmitterLogPath", "").ToString();
-                    // This closes only the root handle. The SOFTWARE and HDCP subkeys opened above
-                    // are not closed here.
+                        NameLocalMachine.Close();
+                    }
+                    HDCP.Close();
                     RgKeyUSERName.Close();
                     // Directory.Exists returns false for an empty string, so a missing registry
                     // value never reaches SetLogPath.
-                    if ((LogPath != null) && Directory.Exists(LogPath))
+                    if ((LogPath != null) && Directory.Exists(LogPath) && (TE_Core != null))
                         TE_Core.SetLogPath(LogPath);
                     if(TE_Core != null)
                     return TE_Core.GetLogPath();
@@ -94,6 +95,8 @@ namespace Modules.Transmitter.Views
                             // The path is written to the registry before the core is updated, so
                             // the chosen folder is remembered for the next session.
                             RgKeyLocalMachine.SetValue("TransmitterLogPath", value);
+                            RgKeyLocalMachine.Close();
+                            HDCP.Close();
                             RgKeyUSERName.Close();
                             TE_Core.SetLogPath(value);
                         }
@@ -1173,13 +1176,12 @@ N: Print N interim results per each line
                 return;
 
             // A new worker starts only when none exists or the last one has stopped or aborted. A
-            // background thread that is running reports ThreadState.Background, so a second click
-            // while a run is active shows a warning instead of starting a parallel run. Any other
-            // state, such as a thread that is still unstarted or waiting, falls through and does
-            // nothing.
+            // background thread's state carries the Background flag beside the others (running,
+            // waiting, stopped), so the flags are tested one by one: a second click while a run is
+            // active shows a warning instead of starting a parallel run.
             if (thrd == null ||
-               thrd.ThreadState == System.Threading.ThreadState.Stopped ||
-               thrd.ThreadState == System.Threading.ThreadState.Aborted)
+               (thrd.ThreadState & System.Threading.ThreadState.Stopped) != 0 ||
+               (thrd.ThreadState & System.Threading.ThreadState.Aborted) != 0)
             {
                 //Reset
                 thrd = new Thread(ThreadFunc);
@@ -1188,7 +1190,7 @@ N: Print N interim results per each line
                 thrd.IsBackground = true;
                 thrd.Start();
             }
-            else if (thrd.ThreadState == System.Threading.ThreadState.Background)
+            else if ((thrd.ThreadState & System.Threading.ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show("BackThread is still running, pleas abort it first!!", "Warning");
             }

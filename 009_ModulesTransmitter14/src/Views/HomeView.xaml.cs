@@ -78,10 +78,14 @@ namespace Modules.Transmitter14.Views
                     Microsoft.Win32.RegistryKey rk2 = rk1.OpenSubKey("SOFTWARE");
                     Microsoft.Win32.RegistryKey rk3 = rk2.OpenSubKey("HDCP");
                     if (rk3 != null)
+                    {
                         LogP = rk3.GetValue("Transmitter14LogPath", "").ToString(); ;
+                        rk3.Close();
+                    }
+                    rk2.Close();
                     rk1.Close();
                     // Check if the LogPath is valiable or not!!
-                    if (LogP != null && System.IO.Directory.Exists(LogP))
+                    if (LogP != null && System.IO.Directory.Exists(LogP) && TE_Core != null)
                         TE_Core.SetLogPath(LogP);
                     if (TE_Core != null)
                         return TE_Core.GetLogPath();
@@ -105,6 +109,8 @@ namespace Modules.Transmitter14.Views
                                 rk3 = rk2.CreateSubKey("HDCP");
                             }
                             rk3.SetValue("Transmitter14LogPath", value);
+                            rk3.Close();
+                            rk2.Close();
                             rk1.Close();
                             TE_Core.SetLogPath(value);
                         }
@@ -589,12 +595,13 @@ namespace Modules.Transmitter14.Views
             if (TransmitterModule14.CheckExistDirectory())
                 return;
 
-            // Check if here have a thread running?
+            // Check if here have a thread running? A background thread's state carries the
+            // Background flag beside the others, so each flag is tested on its own.
             if (thrd == null
                 ||
-                (thrd.ThreadState == System.Threading.ThreadState.Stopped)
+                ((thrd.ThreadState & System.Threading.ThreadState.Stopped) != 0)
                 ||
-                (thrd.ThreadState == System.Threading.ThreadState.Aborted)
+                ((thrd.ThreadState & System.Threading.ThreadState.Aborted) != 0)
                 )
             {
                 thrd = new Thread(new ThreadStart(ThreadFunc));
@@ -602,7 +609,7 @@ namespace Modules.Transmitter14.Views
                 thrd.IsBackground = true;
                 thrd.Start();
             }
-            else if (thrd.ThreadState == System.Threading.ThreadState.Background)
+            else if ((thrd.ThreadState & System.Threading.ThreadState.Background) != 0)
             {
                 Xceed.Wpf.Toolkit.MessageBox.Show(null, "BackThread is still running, pleas abort it first!!", "Warning");
             }
