@@ -221,10 +221,9 @@ namespace Modules.Receiver.Views
                 {
                     if (TE_Core != null)
                     {
-                        string emptyDir = value;  
                         // Folders that do not exist are dropped silently, with no registry write
                         // and no core update.
-                        if (System.IO.Directory.Exists(emptyDir))
+                        if (System.IO.Directory.Exists(value))
                         {
                             Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.CurrentUser;
                             Microsoft.Win32.RegistryKey software = rk.OpenSubKey("SOFTWARE", Microsoft.Win32.RegistryKeyPermissionCheck.ReadWriteSubTree);  
@@ -235,11 +234,11 @@ namespace Modules.Receiver.Views
                             {
                                 hdcpSubkey = software.CreateSubKey("HDCP");
                             }
-                            hdcpSubkey.SetValue("ReceiverLogPath", emptyDir);
+                            hdcpSubkey.SetValue("ReceiverLogPath", value);
                             hdcpSubkey.Close();
                             software.Close();
                             rk.Close();
-                            TE_Core.SetLogPath(emptyDir);
+                            TE_Core.SetLogPath(value);
                         }                       
                     }
                    
@@ -814,8 +813,7 @@ namespace Modules.Receiver.Views
             #endregion
             public static Settings CreateSetting()
             {
-                Settings settings = new Settings();
-                return settings;
+                return new Settings();
             }
         }
         #endregion
