@@ -309,9 +309,9 @@ namespace Modules.Receiver
             else
                 g_StatusTextBlock.Text = txt;
         }
-        public static void SetFocusItem(int itemum)
+        public static void SetFocusItem(int itemNum)
         {
-            g_FocusItem = itemum;
+            g_FocusItem = itemNum;
         }
         public static void SetLogHandler(object LogHandler)
         {
@@ -376,7 +376,7 @@ namespace Modules.Receiver
         {
             string strReportPath = "", strLogPath = "", strReportName = "", strLogName = "";
             bool reportdirExist = false, logdirExist = false;
-            bool bRecrtOrLogExist = false;
+            bool bReportOrLogExist = false;
             if (TE_core != null)
             {
                 // Characters that are not allowed in Windows file names are replaced with "_". For
@@ -401,18 +401,18 @@ namespace Modules.Receiver
             }
             if (reportdirExist == false && logdirExist == false)
             {
-                bRecrtOrLogExist = false;
+                bReportOrLogExist = false;
             }
             else
             {
                 // If both directories exist, only the log path is named in the prompt. One answer
                 // covers both directories.
                 if (Xceed.Wpf.Toolkit.MessageBox.Show(String.Format("Overwrite the existing directory({0})?", (logdirExist == true) ? strLogPath : strReportPath), "Warning", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    bRecrtOrLogExist = false;
+                    bReportOrLogExist = false;
                 else
-                    bRecrtOrLogExist = true;
+                    bReportOrLogExist = true;
             }
-            return bRecrtOrLogExist;
+            return bReportOrLogExist;
 
         }
         /// <summary>
