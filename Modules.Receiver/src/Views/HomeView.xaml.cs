@@ -320,10 +320,10 @@ namespace Modules.Receiver.Views
                 {
                     _Settings.DEVICE = (uint)value;
                     if (TE_Core != null) {TE_Core.Set_DEVICE((uint)value);
-                        // Any device other than 0 forces the internal 480p pattern generator. This
+                        // Any device other than HDMI forces the internal 480p pattern generator. This
                         // overwrites whatever VPG_EN was chosen before, so set DEVICE before
                         // VPG_EN.
-                        if (_Settings.DEVICE != 0)
+                        if (_Settings.DEVICE != (uint)_E_devName.HDMI)
                         {
                             _Settings.VPG_EN = (uint)_E_VPG.E_480p;
                             TE_Core.Set_VPG_EN((uint)_E_VPG.E_480p);
@@ -423,9 +423,9 @@ namespace Modules.Receiver.Views
                     {
                         _Settings.SourceTestKey = (uint)value;
                         if (TE_Core != null) { TE_Core.Set_SourceTestKey((uint)value); }
-                        // Key choice 2 clears UseTestKey, and every other choice sets it to 1.
+                        // Key choice E_None clears UseTestKey, and every other choice sets it to 1.
                         // Both the stored settings and the core are updated, so they stay in step.
-                        if (_Settings.SourceTestKey == 2)
+                        if (_Settings.SourceTestKey == (uint)_E_testkey.E_None)
                         {
                             _Settings.UseTestKey = 0;
                             if (TE_Core != null) { TE_Core.Set_UseTestKey(0); }
