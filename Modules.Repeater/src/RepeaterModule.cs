@@ -262,13 +262,13 @@ namespace Modules.Repeater
         /// </summary>
         public static bool CheckExistDirectory()
         {
-            string newpath = "";
-            string oldpath = "";
-            string oldname = "";
-            string newname = "";
-            bool ExistOldPath = false;
-            bool ExistNewPath = false;
-            bool IsOverWrite;
+            string reportpath = "";
+            string logpath = "";
+            string logname = "";
+            string reportname = "";
+            bool ExistLogPath = false;
+            bool ExistReportPath = false;
+            bool keepExisting;
 
             if (SinkTE_core != null)
             {
@@ -286,27 +286,27 @@ namespace Modules.Repeater
                 name = name.Replace(":", "_");
                 name = name.Replace("\"", "_");
 
-                newname = "Report_" + name;
-                oldname = "Log_" + name;
-                oldpath = SinkTE_core.GetLogPath() + @"\" + oldname;
-                ExistOldPath = System.IO.Directory.Exists(oldpath);
-                newpath = SinkTE_core.GetLogPath() + @"\" + newname;
-                ExistNewPath = System.IO.Directory.Exists(newpath);
+                reportname = "Report_" + name;
+                logname = "Log_" + name;
+                logpath = SinkTE_core.GetLogPath() + @"\" + logname;
+                ExistLogPath = System.IO.Directory.Exists(logpath);
+                reportpath = SinkTE_core.GetLogPath() + @"\" + reportname;
+                ExistReportPath = System.IO.Directory.Exists(reportpath);
             }
 
-            if (!ExistOldPath && !ExistNewPath)
+            if (!ExistLogPath && !ExistReportPath)
             {
-                IsOverWrite = false;
+                keepExisting = false;
             }
             else
             {
-                if (Xceed.Wpf.Toolkit.MessageBox.Show("Overwrite the existing directory(" + (ExistOldPath ? oldpath : newpath) + ")?", "Warning",
+                if (Xceed.Wpf.Toolkit.MessageBox.Show("Overwrite the existing directory(" + (ExistLogPath ? logpath : reportpath) + ")?", "Warning",
                     MessageBoxButton.YesNo) == MessageBoxResult.Yes)
-                    IsOverWrite = false;
+                    keepExisting = false;
                 else
-                    IsOverWrite = true;
+                    keepExisting = true;
             }
-            return IsOverWrite;
+            return keepExisting;
         }
         #endregion
 
@@ -627,7 +627,7 @@ namespace Modules.Repeater
             if (SinkTE_core == null)
                 SinkTE_core = new hdcp2xTE_core();
 
-            string logpathsink = "", logpathhdcp2x = "", NewName = "";
+            string reportpath = "", logpathhdcp2x = "", NewName = "";
             NewName = SinkTE_core.GetCompanyName() + "_" + SinkTE_core.GetProductModelNumber();
             NewName = NewName.Replace("?", "_");
             NewName = NewName.Replace("/", "_");
@@ -638,7 +638,7 @@ namespace Modules.Repeater
             NewName = NewName.Replace(">", "_");
             NewName = NewName.Replace(":", "_");
             NewName = NewName.Replace("\"", "_");
-            logpathsink = "Report_" + NewName;
+            reportpath = "Report_" + NewName;
             logpathhdcp2x = "Log_" + NewName;
 
             uint error = 0;
@@ -685,7 +685,7 @@ namespace Modules.Repeater
             SinkTE_core.print_log(string.Format("{0}\r\n", System.Reflection.MethodBase.GetCurrentMethod().Name));
 
             timeout = 0;
-            uint pwr_value = g_otp;
+            uint otp_value = g_otp;
             if (dut != "source" && dut != "repeater")
             {
                 SinkTE_core.print_log(string.Format("You have to choose between \"sink\" or \"repeater\"\r\n"));
@@ -762,9 +762,9 @@ namespace Modules.Repeater
                                 // The OTP value in each table entry is a hex string parsed to a
                                 // number and passed to the sink function. The last parsed value is
                                 // stored in g_otp at the end of the run.
-                                pwr_value = Convert.ToUInt32(DownItemFunc[InitTestItems[i].ItemName][index1].OTP, 16);
+                                otp_value = Convert.ToUInt32(DownItemFunc[InitTestItems[i].ItemName][index1].OTP, 16);
                                 timeout = SinkTE_core.TE_CallRepeaterSinkFunc((uint)DownItemFunc[InitTestItems[i].ItemName][index1].Func_Indx,
-                                    "", pwr_value, 1);
+                                    "", otp_value, 1);
                                 if (timeout != 0)
                                 {
                                     break;
@@ -774,7 +774,7 @@ namespace Modules.Repeater
                             // handshake using the last OTP value, before the dump.
                             if (timeout != 0)
                             {
-                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", pwr_value, 1);
+                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", otp_value, 1);
                             }
 
                             if (timeout != 0) SinkTE_core.msg_trig_dump(SinkTE_core.get_dev("sink"), 0x10);
@@ -828,7 +828,7 @@ namespace Modules.Repeater
                             // Items marked "O" expect video type 0, all others expect 2. The type
                             // reported through SetVideoStatus must match or the iteration fails as
                             // Video Output Wrong.
-                            int bDefaultVideoType = InitTestItems[i].IsOutVideo == "O" ? 0 : 2;
+                            int bDefaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
 
                             bool? dlgresult = null;
                             // dlgresult is always true, so the early-exit branch below never runs.
@@ -934,9 +934,9 @@ namespace Modules.Repeater
 
             // The report goes under the Report_ folder, while per-run logs use the Log_ folder of
             // the same sanitized name.
-            if (g_IsGenerateReport) report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + logpathsink, "HDCP2x_Report.html");
+            if (g_IsGenerateReport) report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + reportpath, "HDCP2x_Report.html");
 
-            g_otp = pwr_value;
+            g_otp = otp_value;
             SetStatusText("All tests are finished");
             SetStartButtonStatus(true);
             return 0;
