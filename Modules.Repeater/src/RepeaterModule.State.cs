@@ -306,7 +306,6 @@ namespace Modules.Repeater
         private static int DetectVideoCheckResult(TestItems currentitem, int errorcode=0)
         {
             int testretvalue = 1;   //0: fail, 1: success
-            Object resultobject = new Object();
 
             // Fails unless the item expects video ("O"), no error code was passed and the source
             // side reported no error.
@@ -323,7 +322,7 @@ namespace Modules.Repeater
                 // The operator's video choice comes back through this event into g_OutVideoType;
                 // the dialog also raises it on close.
                 reswin.OnVideoCheckEvent += new ResultChkDialog.VideoCheckEvent(RepeaterModule.SetVideoStatus);
-                resultobject = reswin.ShowDialog();
+                reswin.ShowDialog();
             }
 
             // Always returns 0 whatever the verdict; the operator's result is carried only through

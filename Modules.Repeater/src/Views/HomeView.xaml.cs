@@ -87,8 +87,7 @@ namespace Modules.Repeater.Views
 
             public static Settings CreateSetting()
             {
-                Settings settings = new Settings();
-                return settings;
+                return new Settings();
             }
 
             private hdcp2xTE_core SinkTE_Core = null;
@@ -109,11 +108,11 @@ namespace Modules.Repeater.Views
                     // This assumes HKCU\SOFTWARE is present. A missing HDCP subkey leaves ret
                     // null, and the cores keep their current path.
                     RegistryKey key_software = reg_user.OpenSubKey("SOFTWARE");
-                    RegistryKey key_hdmi = key_software.OpenSubKey("HDCP");
-                    if (key_hdmi != null)
+                    RegistryKey key_hdcp = key_software.OpenSubKey("HDCP");
+                    if (key_hdcp != null)
                     {
-                        ret = key_hdmi.GetValue("RepeaterLogPath", "").ToString();
-                        key_hdmi.Close();
+                        ret = key_hdcp.GetValue("RepeaterLogPath", "").ToString();
+                        key_hdcp.Close();
                     }
                     key_software.Close();
                     reg_user.Close();
