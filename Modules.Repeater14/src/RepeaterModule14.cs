@@ -1285,7 +1285,7 @@ namespace Modules.Repeater14
             string logpath = "";
             string reportFolderName = "";
             string logFolderName = "";
-            bool reporpathExist = false;
+            bool reportpathExist = false;
             bool logpathExist = false;
             bool bRet = false;
 
@@ -1309,12 +1309,12 @@ namespace Modules.Repeater14
                 logpath = SinkTE_core.GetLogPath() + @"\" + logFolderName;
                 logpathExist = Directory.Exists(logpath);
                 reportpath = SinkTE_core.GetLogPath() + @"\" + reportFolderName;
-                reporpathExist = Directory.Exists(reportpath);
+                reportpathExist = Directory.Exists(reportpath);
             }
 
             // Returns false when neither folder exists or the user agrees to overwrite. It returns
             // true only when the user declines, which tells the caller not to proceed.
-            if ((logpathExist || reporpathExist) == false)
+            if ((logpathExist || reportpathExist) == false)
             {
                 bRet = false;
             }
@@ -1355,21 +1355,21 @@ namespace Modules.Repeater14
             if (SourceTE_core == null)
                 SourceTE_core = new hdcp1xTE_core();
 
-            string logpath = "";
+            string cmpName = "";
             string logFolderName = "";
             // This uses the same folder-name rule as CheckExistDirectory, so the source log lands
             // in the same Log_ folder as the sink log.
-            logpath = SinkTE_core.GetCompanyName() + "_" + SinkTE_core.GetProductModelNumber();
-            logpath = logpath.Replace("?", "_");
-            logpath = logpath.Replace("/", "_");
-            logpath = logpath.Replace("\\", "_");
-            logpath = logpath.Replace("|", "_");
-            logpath = logpath.Replace("*", "_");
-            logpath = logpath.Replace("<", "_");
-            logpath = logpath.Replace(">", "_");
-            logpath = logpath.Replace(":", "_");
-            logpath = logpath.Replace("\"", "_");
-            logFolderName = "Log_" + logpath;
+            cmpName = SinkTE_core.GetCompanyName() + "_" + SinkTE_core.GetProductModelNumber();
+            cmpName = cmpName.Replace("?", "_");
+            cmpName = cmpName.Replace("/", "_");
+            cmpName = cmpName.Replace("\\", "_");
+            cmpName = cmpName.Replace("|", "_");
+            cmpName = cmpName.Replace("*", "_");
+            cmpName = cmpName.Replace("<", "_");
+            cmpName = cmpName.Replace(">", "_");
+            cmpName = cmpName.Replace(":", "_");
+            cmpName = cmpName.Replace("\"", "_");
+            logFolderName = "Log_" + cmpName;
 
             uint ret = 0;
 
@@ -1677,22 +1677,22 @@ namespace Modules.Repeater14
             if (SinkTE_core == null)
                 SinkTE_core = new hdcp1xTE_core();
 
-            string logpath = "";
+            string cmpName = "";
             string reportFolderName = "";
             string logFolderName = "";
-            logpath = SinkTE_core.GetCompanyName() + "_" + SinkTE_core.GetProductModelNumber();
-            logpath = logpath.Replace("?", "_");
-            logpath = logpath.Replace("/", "_");
-            logpath = logpath.Replace("\\", "_");
-            logpath = logpath.Replace("|", "_");
-            logpath = logpath.Replace("*", "_");
-            logpath = logpath.Replace("<", "_");
-            logpath = logpath.Replace(">", "_");
-            logpath = logpath.Replace(":", "_");
-            logpath = logpath.Replace("\"", "_");
+            cmpName = SinkTE_core.GetCompanyName() + "_" + SinkTE_core.GetProductModelNumber();
+            cmpName = cmpName.Replace("?", "_");
+            cmpName = cmpName.Replace("/", "_");
+            cmpName = cmpName.Replace("\\", "_");
+            cmpName = cmpName.Replace("|", "_");
+            cmpName = cmpName.Replace("*", "_");
+            cmpName = cmpName.Replace("<", "_");
+            cmpName = cmpName.Replace(">", "_");
+            cmpName = cmpName.Replace(":", "_");
+            cmpName = cmpName.Replace("\"", "_");
 
-            reportFolderName = "Report_" + logpath;
-            logFolderName = "Log_" + logpath;
+            reportFolderName = "Report_" + cmpName;
+            logFolderName = "Log_" + cmpName;
 
             UInt32 error;
 
@@ -1727,7 +1727,7 @@ namespace Modules.Repeater14
             SinkTE_core.print_log(string.Format("{0}\r\n", System.Reflection.MethodBase.GetCurrentMethod().Name));
 
             //5. 运行选中的测试项(i)
-            uint error_instan = g_otp;
+            uint otp = g_otp;
 
             // The sink side accepts "source" or "repeater". Anything else returns 1 after the
             // instrument has been initialised.
@@ -1825,9 +1825,9 @@ namespace Modules.Repeater14
                             {
                                 // OTP is parsed as hexadecimal text, so "0" gives 0. The last
                                 // parsed value is kept in g_otp at the end of a full run.
-                                error_instan = Convert.ToUInt32(DownItemFunc[InitTestItems[i].ItemName][funcIndex].OTP,16);
+                                otp = Convert.ToUInt32(DownItemFunc[InitTestItems[i].ItemName][funcIndex].OTP,16);
                                 error = SinkTE_core.TE_CallRepeaterSinkFunc((uint)DownItemFunc[InitTestItems[i].ItemName][funcIndex].Func_Indx, "",
-                                    error_instan, 1);
+                                    otp, 1);
                                 if (error > 0)
                                 {
                                     break;
@@ -1838,7 +1838,7 @@ namespace Modules.Repeater14
                             // next trial does not start with stale error bits.
                             if (error > 0)
                             {
-                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", error_instan, 1);
+                                SinkTE_core.TE_CallRepeaterSinkFunc((uint)Repeater_DownFunc_Indx.reset_side_rx_cr, "", otp, 1);
                             }
 
                             SinkTE_core.SetLogRealTime(false);
@@ -2046,7 +2046,7 @@ namespace Modules.Repeater14
             // Report_<company>_<model> under the sink's log path.
             if (g_IsGenerateReport) report.SaveReport(SinkTE_core, SinkTE_core.GetLogPath() + @"\" + reportFolderName, "HDCP1x_Report.html");
 
-            g_otp = error_instan;
+            g_otp = otp;
             SetStatusText("All tests are finished");
             SetStartButtonStatus(true);
             return 0;
