@@ -14,9 +14,8 @@ using System.ComponentModel;
 namespace Modules.Repeater14.Views
 {
     /// <summary>
-    /// The Repeater14 settings (as Modules.Transmitter14's HomeView, for the two cores of
-    /// Modules.Repeater's HomeView): the settings grid, the log path buttons, the item description
-    /// and the status line; Start runs the source and the sink side on their own threads.
+    /// The Repeater14 settings: the settings grid, the log path buttons, the item description and
+    /// the status line; Start runs the source and the sink side on their own threads.
     /// </summary>
     [RegionMemberLifetime(KeepAlive = false)]
     public partial class HomeView : Infrastructure.Controls.DemoView
@@ -171,7 +170,7 @@ namespace Modules.Repeater14.Views
             {
                 get
                 {
-                    return (_E_HdcpProtocol14)0;
+                    return _E_HdcpProtocol14.PRO1_4;
                 }
             }
             #endregion
@@ -528,9 +527,7 @@ namespace Modules.Repeater14.Views
             // Create Settings use PropertyGrid
             public static Settings CreateSetting()
             {
-                Settings Setting = new Settings();
-
-                return Setting;
+                return new Settings();
             }
         }
         #endregion
