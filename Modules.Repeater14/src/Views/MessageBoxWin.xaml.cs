@@ -5,9 +5,8 @@ using System.Windows.Threading;
 namespace Modules.Repeater14.Views
 {
     /// <summary>
-    /// The operator prompt with a countdown (as Modules.Repeater's MessageBoxWin): the message, the
-    /// seconds left and Continue; when the count runs out the dialog closes as if Continue were
-    /// pressed.
+    /// The operator prompt with a countdown: the message, the seconds left and Continue; when the
+    /// count runs out the dialog closes as if Continue were pressed.
     /// </summary>
     public partial class MessageBoxWin : Window
     {
@@ -18,7 +17,7 @@ namespace Modules.Repeater14.Views
         {
             InitializeComponent();
             Title = title;
-            LableContent.Content = lblContent;
+            LabelContent.Content = lblContent;
             TimerCount = timercount;
             if (TimerCount >= 0) Timer.Content = String.Format("{0}s", TimerCount);
             DelayTimer.Tick += new EventHandler(DelayTimer_Tick);
