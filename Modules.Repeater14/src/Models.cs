@@ -2,7 +2,7 @@ using HDCP1xBasic;
 
 namespace Modules.Repeater14
 {
-    // TestItems, the row of the test tree, is Modules.Transmitter14.TestItems (same members).
+    // TestItems, the row of the test tree, is Modules.Transmitter14.TestItems.
 
     /// <summary>
     /// One step of a test item on the TE source (upstream) side: the core's repeater source function
