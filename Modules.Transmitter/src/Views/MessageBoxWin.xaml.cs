@@ -9,7 +9,7 @@ using System.Windows.Threading;
 namespace Modules.Transmitter.Views
 { 
     /// <summary> 
-    /// messageboxwin.xaml 的交互逻辑
+    /// MessageBoxWin.xaml 的交互逻辑
     /// </summary> 
     public partial class MessageBoxWin : Window
     { 

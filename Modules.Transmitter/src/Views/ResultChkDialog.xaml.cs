@@ -9,7 +9,7 @@ using System.Windows.Threading;
 namespace Modules.Transmitter.Views
 { 
     /// <summary> 
-    /// ResultWin.xaml 的交互逻辑
+    /// ResultChkDialog.xaml 的交互逻辑
     /// </summary> 
     public partial class ResultChkDialog : Window
     { 
