@@ -576,14 +576,10 @@ namespace Modules.Transmitter.Views
                 }
             }
 
-            /// <summary>
-            /// The property name says AKE_init_send_time, but it reads and writes the
-            /// LC_Init_receive_time field and core setter, which matches the display name.
-            /// </summary>
             [Category("Settings"),
             DisplayName("LC_Init_receive_time"),
             Description("(ms) init time, Tx has to send LC_Init within this time parameter")]
-            public UInt32 AKE_init_send_time
+            public UInt32 LC_Init_receive_time
             {
                 get
                 {
@@ -1108,9 +1104,7 @@ N: Print N interim results per each line
             /// </summary>
             public static Settings CreateSetting()
             {
-                var ret = new Settings();
-
-                return ret;
+                return new Settings();
             }
         }
 
