@@ -56,14 +56,14 @@ namespace Modules.Transmitter.Views
                     // leaves the core's current path unchanged.
                     String LogPath = null;
                     RegistryKey RgKeyUSERName = Registry.CurrentUser;
-                    RegistryKey HDCP = RgKeyUSERName.OpenSubKey("SOFTWARE");
-                    RegistryKey NameLocalMachine = HDCP.OpenSubKey("HDCP");
-                    if (NameLocalMachine != null)
+                    RegistryKey RgKeySoftware = RgKeyUSERName.OpenSubKey("SOFTWARE");
+                    RegistryKey RgKeyHDCP = RgKeySoftware.OpenSubKey("HDCP");
+                    if (RgKeyHDCP != null)
                     {
-                        LogPath = NameLocalMachine.GetValue("TransmitterLogPath", "").ToString();
-                        NameLocalMachine.Close();
+                        LogPath = RgKeyHDCP.GetValue("TransmitterLogPath", "").ToString();
+                        RgKeyHDCP.Close();
                     }
-                    HDCP.Close();
+                    RgKeySoftware.Close();
                     RgKeyUSERName.Close();
                     // Directory.Exists returns false for an empty string, so a missing registry
                     // value never reaches SetLogPath.
@@ -85,18 +85,18 @@ namespace Modules.Transmitter.Views
                             RegistryKey RgKeyUSERName = Registry.CurrentUser;
                             // SOFTWARE is opened writable so that the HDCP subkey can be created
                             // under it when it is missing.
-                            RegistryKey HDCP = RgKeyUSERName.OpenSubKey("SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree);
-                            RegistryKey RgKeyLocalMachine = HDCP.OpenSubKey("HDCP", true);
-                            if (RgKeyLocalMachine == null)
+                            RegistryKey RgKeySoftware = RgKeyUSERName.OpenSubKey("SOFTWARE", RegistryKeyPermissionCheck.ReadWriteSubTree);
+                            RegistryKey RgKeyHDCP = RgKeySoftware.OpenSubKey("HDCP", true);
+                            if (RgKeyHDCP == null)
                             {
                                 //no exist
-                                RgKeyLocalMachine = HDCP.CreateSubKey("HDCP");
+                                RgKeyHDCP = RgKeySoftware.CreateSubKey("HDCP");
                             }
                             // The path is written to the registry before the core is updated, so
                             // the chosen folder is remembered for the next session.
-                            RgKeyLocalMachine.SetValue("TransmitterLogPath", value);
-                            RgKeyLocalMachine.Close();
-                            HDCP.Close();
+                            RgKeyHDCP.SetValue("TransmitterLogPath", value);
+                            RgKeyHDCP.Close();
+                            RgKeySoftware.Close();
                             RgKeyUSERName.Close();
                             TE_Core.SetLogPath(value);
                         }
