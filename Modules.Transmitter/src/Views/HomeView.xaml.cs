@@ -1206,7 +1206,7 @@ N: Print N interim results per each line
             
             // The worker runs one sink session with these fixed arguments. The thread ends when
             // run_sink returns.
-            TransmitterModule.run_sink("source", 1, (uint)0);
+            TransmitterModule.run_sink("source", 1, 0);
         }
         #endregion
 
