@@ -37,7 +37,7 @@ namespace Modules.Transmitter.Views
             this.Title = title; 
 
             // Shows lblContent as the only message text.
-            this.LableContent.Content = lblContent; 
+            this.LabelContent.Content = lblContent; 
 
             this.TimerCount = timercount;
             // A negative count leaves the label empty, and the first tick closes the dialog, about
