@@ -284,9 +284,9 @@ namespace Modules.Transmitter
             }
         }
 
-        public static void SetFocusItem(int itemum)
+        public static void SetFocusItem(int itemNum)
         {
-            TransmitterModule.g_FocusItem = itemum;
+            TransmitterModule.g_FocusItem = itemNum;
         }
 
         public static hdcp2xTE_core Get_TECore()
@@ -626,7 +626,7 @@ namespace Modules.Transmitter
                             // The expected picture depends on IsOutVideo. "O" expects good video
                             // with HDCP, and anything else expects no video. A pass needs error 0
                             // and an operator-reported type equal to this value.
-                            int bDefaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
+                            int defaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
                             bool? dlgresult = true;
                             if (Thread.CurrentThread != rtb.Dispatcher.Thread)
                                 rtb.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate {
@@ -635,23 +635,23 @@ namespace Modules.Transmitter
                                     // g_TimerCount 60 gives 600. SetVideoStatus stores the
                                     // operator's choice in g_OutVideoType. When the dialog raises
                                     // no event, the value from the previous iteration stands.
-                                    Views.ResultChkDialog chkDialog = new Views.ResultChkDialog(bVideoOut, InitTestItems[i].ItemName, bVideoOut ? g_TimerCount * 10 : g_TimerCount, bDefaultVideoType);
+                                    Views.ResultChkDialog chkDialog = new Views.ResultChkDialog(bVideoOut, InitTestItems[i].ItemName, bVideoOut ? g_TimerCount * 10 : g_TimerCount, defaultVideoType);
                                     chkDialog.OnVideoCheckEvent += new Views.ResultChkDialog.VideoCheckEvent(SetVideoStatus);
                                     dlgresult = chkDialog.ShowDialog();
                                 }));
 
-                            if (error != 0 || g_OutVideoType != bDefaultVideoType)
+                            if (error != 0 || g_OutVideoType != defaultVideoType)
                                 Views.NavigationView.SetResult(i, false);
                             else
                                 Views.NavigationView.SetResult(i, true);
 
-                            TE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n", InitTestItems[i].ItemName, rep + 1, error == 0 ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
+                            TE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n", InitTestItems[i].ItemName, rep + 1, error == 0 ? (g_OutVideoType == defaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
                             // "Video Output Wrong" in the log maps to Failed in the report.
-                            result = error == 0 ? (g_OutVideoType == bDefaultVideoType ? _Test_Result.Passed : _Test_Result.Failed) : _Test_Result.Failed;
+                            result = error == 0 ? (g_OutVideoType == defaultVideoType ? _Test_Result.Passed : _Test_Result.Failed) : _Test_Result.Failed;
                             report.AddTestTrial(InitTestItems[i].ID, result, TE_core.GetLogPath() + @"\" + LogDir + @"\" + TE_core.GetLogFileName(), null);
                             // "Failed" is sticky across repetitions. One failing iteration leaves
                             // the item failed even if later ones pass.
-                            InitTestItems[i].TestResult = InitTestItems[i].TestResult == "Failed" ? InitTestItems[i].TestResult : (error == 0 ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Failed") : "Failed");
+                            InitTestItems[i].TestResult = InitTestItems[i].TestResult == "Failed" ? InitTestItems[i].TestResult : (error == 0 ? (g_OutVideoType == defaultVideoType ? "Passed" : "Failed") : "Failed");
 
                             // When the dialog does not return true, the whole run stops. The core
                             // is released and the start button re-enabled, but no HTML report is
