@@ -7,7 +7,7 @@ using System.Windows.Media;
 namespace Modules.Transmitter14.Views
 {
     /// <summary>
-    /// ResultWin.xaml 的交互逻辑
+    /// ResultChkDialog.xaml 的交互逻辑
     /// </summary>
     public partial class ResultChkDialog : Window
     {
