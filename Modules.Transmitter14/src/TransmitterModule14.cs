@@ -253,8 +253,8 @@ namespace Modules.Transmitter14
         /// Holds an index into InitTestItems, or a negative value for none. SetControlHandler reads
         /// it to title the log.
         /// </summary>
-        public static void SetFocusItem(int itemum){
-            g_FocusItem = itemum;
+        public static void SetFocusItem(int itemnum){
+            g_FocusItem = itemnum;
         }
 
         // This is for Trigger Test can call from outside.

@@ -197,7 +197,7 @@ namespace Modules.Transmitter14.Views
                 // entry.
                 get
                 {
-                    return (_E_HdcpProtocol14)0;
+                    return _E_HdcpProtocol14.PRO1_4;
                 }
 
                 set
@@ -532,9 +532,7 @@ namespace Modules.Transmitter14.Views
             // Create Settings use PropertyGrid
             public static Settings CreateSetting()
             {
-                Settings Setting = new Settings();
-
-                return Setting;
+                return new Settings();
             }
         } 
         #endregion
