@@ -50,7 +50,7 @@ namespace HDCP2xBasic
         /// is the transmitter itself, so each step sends its own message or receives the DUT's reply
         /// within timeOut ms: AKE_Init, Send_Cert, km, H' (1 s / 200 ms stored), Pairing_Info
         /// (200 ms), LC_Init, L' (20 ms), SKE_Send_Eks, then encryption and repeater
-        /// authentication. 0 = done, Error_time_check (8) makes 006 restart the list, 1 = unknown.
+        /// authentication. 0 = done, Error_time_check (8) makes Modules.Repeater restart the list, 1 = unknown.
         /// </summary>
         public uint TE_CallSourceFunc(uint funcIndx, string dir, devstruct dev, uint timeOut)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace HDCP2xBasic
 {
     /// <summary>
-    /// State of the HDCP 2.x core that the shared files of 002 (register map, state, basic core
+    /// State of the HDCP 2.x core that the shared files of HDCP1xBasic (register map, state, basic core
     /// API) do not hold: the 2.x settings, the message tables, the protocol state and the key
     /// material.
     /// </summary>
