@@ -179,7 +179,7 @@ namespace HDCP2xBasic
 				// RxInfo is packed with depth in bits 9..11, device count in bits 4..8, then the
 				// flags in bits 3..0. For example, depth 1 and count 2 with no flags gives 0x220,
 				// which is sent as bytes 0x02, 0x20.
-				uint RxInfo_value = (uint)(((int)(lv_CASCADE_DEPTH & 7) << 9) | ((int)(lv_DEVICE_COUNT & 0x1f) << 4) | ((int)(lv_MAX_DEVS_EXCEEDED & 1) << 3) | ((int)(lv_MAX_CASCADE_EXCEEDED & 1) << 2) | ((int)(lv_PRESENT_HDCP2_0 & 1) << 1) | (int)(lv_PRESENT_HDCP1_X & 1));
+				uint RxInfo_value = ((lv_CASCADE_DEPTH & 7) << 9) | ((lv_DEVICE_COUNT & 0x1f) << 4) | ((lv_MAX_DEVS_EXCEEDED & 1) << 3) | ((lv_MAX_CASCADE_EXCEEDED & 1) << 2) | ((lv_PRESENT_HDCP2_0 & 1) << 1) | (lv_PRESENT_HDCP1_X & 1);
 
 				// Only the first 2 bytes are filled and written.
 				byte[] RxInfo = new byte[5];
@@ -269,12 +269,12 @@ namespace HDCP2xBasic
 				FXintf.AHB_read_array(dev.ahb_sel, RxInfo_addr, 2, ref RxInfo);
 
 				uint RxInfo_value = (uint)((RxInfo[0] << 8) | RxInfo[1]);
-				RxInfo_depth = (uint)(RxInfo_value >> 9 & 0x7);
-				RxInfo_dc = (uint)(RxInfo_value >> 4 & 0x1f);
-				RxInfo_MAX_DEVS_EXCEEDED = (uint)(RxInfo_value >> 3 & 0x1);
-				RxInfo_MAX_CASCADE_EXCEEDED = (uint)(RxInfo_value >> 2 & 0x1);
-				RxInfo_PRESENT_HDCP2_0 = (uint)(RxInfo_value >> 1 & 0x1);
-				RxInfo_PRESENT_HDCP1_X = (uint)(RxInfo_value & 0x1);
+				RxInfo_depth = RxInfo_value >> 9 & 0x7;
+				RxInfo_dc = RxInfo_value >> 4 & 0x1f;
+				RxInfo_MAX_DEVS_EXCEEDED = RxInfo_value >> 3 & 0x1;
+				RxInfo_MAX_CASCADE_EXCEEDED = RxInfo_value >> 2 & 0x1;
+				RxInfo_PRESENT_HDCP2_0 = RxInfo_value >> 1 & 0x1;
+				RxInfo_PRESENT_HDCP1_X = RxInfo_value & 0x1;
 
 				if (RxInfo_MAX_DEVS_EXCEEDED != 0)
 				{

@@ -68,24 +68,24 @@ namespace HDCP2xBasic
             {
                 // Each message kind's base address is masked to 13 bits (0..8191) and written into
                 // both halves of the register. Example: 0x0120 becomes 0x01200120.
-                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((uint)(msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
+                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
             }
             // Each word packs two 13-bit buffer addresses, the first in the low half and the
             // second in the high half, at 4-byte steps from Const_addr. Example: dkey0 0x0010 and
             // Rrx 0x0200 give 0x02000010. The order of the pairs is the layout the controller
             // reads, so pairs must not be swapped or reordered.
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr, (((uint)(dkey0_addr & 8191)) + (((uint)(Rrx_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, (((uint)(Rn_addr & 8191)) + (((uint)(DCPkpub_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, (((uint)(Receiver_ID_addr & 8191)) + (((uint)(RxInfo_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, (((uint)(Seq_num_V_addr & 8191)) + (((uint)(K_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, (((uint)(L_prime_addr & 8191)) + (((uint)(Seq_num_M_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, (((uint)(RepeaterAuth_Stream_ID_Type_addr & 8191)) + (((uint)(M_prime_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, (((uint)(tmp_n_addr & 8191)) + (((uint)(tmp_e_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, (((uint)(tmp_M_addr & 8191)) + (((uint)(tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, (((uint)(res_addr & 8191)) + (((uint)(hmac_tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, (((uint)(hmac_key_tmp_addr & 8191)) + (((uint)(hmac_result_addr & 8191)) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr, ((dkey0_addr & 8191) + ((Rrx_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, ((Rn_addr & 8191) + ((DCPkpub_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, ((Receiver_ID_addr & 8191) + ((RxInfo_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, ((Seq_num_V_addr & 8191) + ((K_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, ((L_prime_addr & 8191) + ((Seq_num_M_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, ((RepeaterAuth_Stream_ID_Type_addr & 8191) + ((M_prime_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, ((tmp_n_addr & 8191) + ((tmp_e_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, ((tmp_M_addr & 8191) + ((tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, ((res_addr & 8191) + ((hmac_tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, ((hmac_key_tmp_addr & 8191) + ((hmac_result_addr & 8191) << 16)));
             // The last slot holds only one address, and its high half is zero.
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, ((uint)(hmac_buf_tmp_addr & 8191)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, (hmac_buf_tmp_addr & 8191));
 
             // Both engines are always programmed here, whatever g_mode is. re_init programs only
             // the active one.
@@ -98,19 +98,19 @@ namespace HDCP2xBasic
             FXintf.wregWrite(dev.regbase + C_RADDR, RESET | ((byte)(1) << TRIG_AUTO_CLEAR_EN));
             for (int i = 0; i < SUPPORTED_MSG_KIND.Count(); i++)
             {
-                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((uint)(msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
+                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
             }
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr, (((uint)(dkey0_addr & 8191)) + (((uint)(Rrx_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, (((uint)(Rn_addr & 8191)) + (((uint)(DCPkpub_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, (((uint)(Receiver_ID_addr & 8191)) + (((uint)(RxInfo_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, (((uint)(Seq_num_V_addr & 8191)) + (((uint)(K_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, (((uint)(L_prime_addr & 8191)) + (((uint)(Seq_num_M_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, (((uint)(RepeaterAuth_Stream_ID_Type_addr & 8191)) + (((uint)(M_prime_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, (((uint)(tmp_n_addr & 8191)) + (((uint)(tmp_e_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, (((uint)(tmp_M_addr & 8191)) + (((uint)(tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, (((uint)(res_addr & 8191)) + (((uint)(hmac_tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, (((uint)(hmac_key_tmp_addr & 8191)) + (((uint)(hmac_result_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, ((uint)(hmac_buf_tmp_addr & 8191)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr, ((dkey0_addr & 8191) + ((Rrx_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, ((Rn_addr & 8191) + ((DCPkpub_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, ((Receiver_ID_addr & 8191) + ((RxInfo_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, ((Seq_num_V_addr & 8191) + ((K_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, ((L_prime_addr & 8191) + ((Seq_num_M_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, ((RepeaterAuth_Stream_ID_Type_addr & 8191) + ((M_prime_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, ((tmp_n_addr & 8191) + ((tmp_e_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, ((tmp_M_addr & 8191) + ((tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, ((res_addr & 8191) + ((hmac_tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, ((hmac_key_tmp_addr & 8191) + ((hmac_result_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, (hmac_buf_tmp_addr & 8191));
 
             // Only a non-HDMI source runs the extra configuration. A non-zero result is returned
             // at once and the 100 ms settle wait is skipped.
@@ -146,19 +146,19 @@ namespace HDCP2xBasic
             FXintf.wregWrite(dev.regbase + C_RADDR, RESET | ((byte)(1) << TRIG_AUTO_CLEAR_EN));
             for (int i = 0; i < SUPPORTED_MSG_KIND.Count(); i++)
             {
-                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((uint)(msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
+                FXintf.wregWrite(dev.regbase + MSG_REGBASE_ADDR[SUPPORTED_MSG_KIND[i]], ((msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191) << 16) + (msg_base_addr[SUPPORTED_MSG_KIND[i]] & 8191));
             }
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr, (((uint)(dkey0_addr & 8191)) + (((uint)(Rrx_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, (((uint)(Rn_addr & 8191)) + (((uint)(DCPkpub_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, (((uint)(Receiver_ID_addr & 8191)) + (((uint)(RxInfo_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, (((uint)(Seq_num_V_addr & 8191)) + (((uint)(K_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, (((uint)(L_prime_addr & 8191)) + (((uint)(Seq_num_M_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, (((uint)(RepeaterAuth_Stream_ID_Type_addr & 8191)) + (((uint)(M_prime_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, (((uint)(tmp_n_addr & 8191)) + (((uint)(tmp_e_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, (((uint)(tmp_M_addr & 8191)) + (((uint)(tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, (((uint)(res_addr & 8191)) + (((uint)(hmac_tmp_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, (((uint)(hmac_key_tmp_addr & 8191)) + (((uint)(hmac_result_addr & 8191)) << 16)));
-            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, ((uint)(hmac_buf_tmp_addr & 8191)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr, ((dkey0_addr & 8191) + ((Rrx_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 4, ((Rn_addr & 8191) + ((DCPkpub_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 8, ((Receiver_ID_addr & 8191) + ((RxInfo_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 12, ((Seq_num_V_addr & 8191) + ((K_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 16, ((L_prime_addr & 8191) + ((Seq_num_M_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 20, ((RepeaterAuth_Stream_ID_Type_addr & 8191) + ((M_prime_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 24, ((tmp_n_addr & 8191) + ((tmp_e_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 28, ((tmp_M_addr & 8191) + ((tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 32, ((res_addr & 8191) + ((hmac_tmp_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 36, ((hmac_key_tmp_addr & 8191) + ((hmac_result_addr & 8191) << 16)));
+            FXintf.AHBWrite(dev.ahb_sel, Const_addr + 40, (hmac_buf_tmp_addr & 8191));
             return 0;
         }
         #endregion"init functions - end"
