@@ -25,12 +25,12 @@ namespace HDCP2xBasic
             // Read-modify-write on register 0. Only bit 13 is cleared and reloaded from
             // g_self_test, and every other bit keeps the value just read. Example: register
             // 0x0000_0001 with self_test 1 becomes 0x0000_2001.
-            int HDCP_Comtrol = 0x000d;
+            int HDCP_Control = 0x000d;
             // Stored as well as written, so later code can read the current self-test mode without
             // reading the register back.
             g_self_test = self_test;
             uint rdata = FXintf.wregRead(0);
-            rdata = (rdata & ~(1u << HDCP_Comtrol)) | (g_self_test << HDCP_Comtrol);
+            rdata = (rdata & ~(1u << HDCP_Control)) | (g_self_test << HDCP_Control);
             FXintf.wregWrite(0, rdata);
             return (0);
         }
@@ -101,10 +101,9 @@ namespace HDCP2xBasic
                 // They go to the illegal-message branch.
                 if (received_msgID < 21)    //for EAV
                 {
-                    var ftm_result = msg_func[received_msgID];
                     // A failed receive handler skips every action for this message, and the loop
                     // waits for the next header.
-                    var result = ftm_result("rx", sink,g_time_out);
+                    var result = msg_func[received_msgID]("rx", sink,g_time_out);
                     if (result != 0)
                     {
                         iterate++;
@@ -436,12 +435,10 @@ namespace HDCP2xBasic
                 }
             }
             FXintf.AHB_write_array(sink.ahb_sel, Rrx_addr, 8, Rrx);//set Rrx
-            byte[] Capa0;
             // RxCaps is three bytes with byte 2 bit 0 clear. run_sink_core reads that bit to
             // choose the repeater branch of action 33.
-            byte[] temp = new byte[] { 0x02, 0x00, 0x00 };
-            Capa0 = temp;
-            FXintf.AHB_write_array(sink.ahb_sel, RxCaps_addr, 3, Capa0);
+            byte[] RxCaps = new byte[] { 0x02, 0x00, 0x00 };
+            FXintf.AHB_write_array(sink.ahb_sel, RxCaps_addr, 3, RxCaps);
             hdmi_disconnected(sink, 1);
             trig_ddc(sink, g_trig_ddc_addr);
             // The identification data is loaded once per process. Later calls reuse what is
