@@ -478,19 +478,19 @@ namespace HDCP2xBasic
             {
                 print_log(string.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, ""));
             }
-            // Expects a restarted authentication. A message with msg_id[16] may come first. If so,
-            // it is cleared and the receiver waits once more for AKE_Init.
+            // Expects a restarted authentication. A RepeaterAuth_Stream_Manage may come first. If
+            // so, it is cleared and the receiver waits once more for AKE_Init.
             ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Init };
             uint received_msgID = 0;
             uint res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out);    //AKE_Init
-            if (received_msgID == msg_id[16])
+            if (received_msgID == msg_id[(int)msg_indx.RepeaterAuth_Stream_Manage])
             {
                 rx_msg_header_clear(sink);
                 received_msgID = 0;
                 res_receive = rx_msg_header(msg_ID_array, ref received_msgID, sink, time_out);    //AKE_Init
             }
             // A receive error and a wrong message ID both give the same Ref-1A-1 failure.
-            if (res_receive != 0 || received_msgID != msg_id[2])    //AKE_Init
+            if (res_receive != 0 || received_msgID != msg_id[(int)msg_indx.AKE_Init])
             {
                 print_result(string.Format("Error: DUT has to send AKE_Init (Ref-1A-1)\r\n"));
                 return Error_sink_test;
@@ -514,7 +514,7 @@ namespace HDCP2xBasic
             ArrayList msg_ID_array = new ArrayList() { msg_indx.AKE_Init };
             uint received_msgID = 0;
             uint result = rx_msg_header(msg_ID_array, ref received_msgID, sink, g_time_out);    //AKE_Init
-            if (result != 0 || received_msgID != msg_id[2])
+            if (result != 0 || received_msgID != msg_id[(int)msg_indx.AKE_Init])
             {
                 return_val = 1;
             }
@@ -648,21 +648,21 @@ namespace HDCP2xBasic
                     {
                         return return_val;
                     }
-                    if (received_msgID == msg_id[5])
+                    if (received_msgID == msg_id[(int)msg_indx.AKE_Stored_km])
                     {
                         if ((return_val = AKE_Stored_km("rx", sink, g_AKE_Stored_km_receive_time)) != 0)
                         {
                             return return_val;
                         }
                     }
-                    else if (received_msgID == msg_id[4])
+                    else if (received_msgID == msg_id[(int)msg_indx.AKE_No_Stored_km])
                     {
                         if ((return_val = AKE_No_Stored_km("rx", sink, g_AKE_Stored_km_receive_time)) != 0)
                         {
                             return return_val;
                         }
                     }
-                    else if (received_msgID == msg_id[2] && g_WriteAkeInitCount < g_authe_count) //AKE_Init
+                    else if (received_msgID == msg_id[(int)msg_indx.AKE_Init] && g_WriteAkeInitCount < g_authe_count)
                     {
                         g_WriteAkeInitCount++;
                         if ((return_val = AKE_Init("rx", sink, g_AKE_init_receive_time)) != 0)
@@ -690,7 +690,7 @@ namespace HDCP2xBasic
                     {
                         return return_val;
                     }
-                    if (received_msgID == msg_id[5])
+                    if (received_msgID == msg_id[(int)msg_indx.AKE_Stored_km])
                     {
                         if ((return_val = AKE_Stored_km("rx", sink, g_AKE_Stored_km_receive_time)) != 0)
                         {
@@ -698,7 +698,7 @@ namespace HDCP2xBasic
                         }
                         break;
                     }
-                    else if (received_msgID == msg_id[2] && g_WriteAkeInitCount < g_authe_count) //AKE_Init
+                    else if (received_msgID == msg_id[(int)msg_indx.AKE_Init] && g_WriteAkeInitCount < g_authe_count)
                     {
                         g_WriteAkeInitCount++;
                         if ((return_val = AKE_Init("rx", sink, g_AKE_init_receive_time)) != 0)
