@@ -561,11 +561,11 @@ namespace Modules.Receiver
                             // A null IsSelected counts as selected, the same as true.
                             if (InitTestItems[i].IsSelected == true || InitTestItems[i].IsSelected == null)
                             {
-                                int bDefaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
+                                int defaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
                                 report.AddTestItem(InitTestItems[i].ID, InitTestItems[i].ItemName, InitTestItems[i].ItemDesc, 20);
                                 SetStatusText(InitTestItems[i].ItemName + " test is running");
                                 error = 0;
-                                bDefaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
+                                defaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
                                 if (Thread.CurrentThread != rtb.Dispatcher.Thread)
                                 {
                                     rtb.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, new Action(
@@ -646,7 +646,7 @@ namespace Modules.Receiver
                                     }
                                     // The expected video state depends on IsOutVideo: "O" expects
                                     // good video with HDCP, and anything else expects no video.
-                                    bDefaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
+                                    defaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
                                     bool? dlgresult = true;
 
                                     if (Thread.CurrentThread != rtb.Dispatcher.Thread)
@@ -658,7 +658,7 @@ namespace Modules.Receiver
                                                 // With the default g_TimerCount of 60, that gives
                                                 // 600 when video is expected and 60 otherwise.
                                                 bool videoExpected = InitTestItems[i].IsOutVideo == "O" && error == 0;
-                                                ResultChkDialog dlgResult = new ResultChkDialog(videoExpected, InitTestItems[i].ItemName, videoExpected ? g_TimerCount * 10 : g_TimerCount, bDefaultVideoType);
+                                                ResultChkDialog dlgResult = new ResultChkDialog(videoExpected, InitTestItems[i].ItemName, videoExpected ? g_TimerCount * 10 : g_TimerCount, defaultVideoType);
                                                 // The dialog reports the observed video type through
                                                 // SetVideoStatus, which sets g_OutVideoType. When no
                                                 // dialog is shown, the value left by an earlier run
@@ -670,7 +670,7 @@ namespace Modules.Receiver
 
                                     // An iteration passes only when the sequence returned 0 and
                                     // the observed video matches the expected state.
-                                    if (error != 0 || g_OutVideoType != bDefaultVideoType)
+                                    if (error != 0 || g_OutVideoType != defaultVideoType)
                                     {
                                         NavigationView.SetResult(i, false);
                                     }
@@ -681,15 +681,15 @@ namespace Modules.Receiver
 
                                     TE_core.polling_off();
                                     TE_core.VideoMute(0);
-                                    TE_core.print_result(String.Format("\r\n================Test Item({0}) Iteration({1}) {2} ===============\r\n", InitTestItems[i].ItemName, rep + 1, (error == 0) ? ((g_OutVideoType == bDefaultVideoType) ? "Passed" : "Video Output Wrong") : "Failed"));
-                                    testResult = (error == 0) ? ((g_OutVideoType == bDefaultVideoType) ? _Test_Result.R_Input_HDCP_PASS : _Test_Result.R_Input_HDCP_Fail) : _Test_Result.R_Input_HDCP_Fail;
+                                    TE_core.print_result(String.Format("\r\n================Test Item({0}) Iteration({1}) {2} ===============\r\n", InitTestItems[i].ItemName, rep + 1, (error == 0) ? ((g_OutVideoType == defaultVideoType) ? "Passed" : "Video Output Wrong") : "Failed"));
+                                    testResult = (error == 0) ? ((g_OutVideoType == defaultVideoType) ? _Test_Result.R_Input_HDCP_PASS : _Test_Result.R_Input_HDCP_Fail) : _Test_Result.R_Input_HDCP_Fail;
 
                                     report.AddTestTrial(InitTestItems[i].ID, testResult, TE_core.GetLogPath() + "\\" + strLogPath + "\\" + TE_core.GetLogFileName());
                                     // Once any iteration fails, the item's result stays "Failed"
                                     // for the remaining repeats.
                                     if (InitTestItems[i].TestResult != "Failed")
                                     {
-                                        InitTestItems[i].TestResult = (error == 0) ? ((g_OutVideoType == bDefaultVideoType) ? "Passed" : "Failed") : "Failed";
+                                        InitTestItems[i].TestResult = (error == 0) ? ((g_OutVideoType == defaultVideoType) ? "Passed" : "Failed") : "Failed";
                                     }
 
                                     // When the dialog closes with anything but true, the whole run

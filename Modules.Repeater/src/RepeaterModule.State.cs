@@ -310,7 +310,7 @@ namespace Modules.Repeater
             // Fails unless the item expects video ("O"), no error code was passed and the source
             // side reported no error.
             if (currentitem.IsOutVideo != "O" || errorcode != 0 || g_SourceError != 0x00) testretvalue = 0;    //overwrite if source error occurs
-            int bDefaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
+            int defaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
 
             {
                 // The first argument is the pass/fail verdict worked out above. Tests that expect
@@ -318,7 +318,7 @@ namespace Modules.Repeater
                 // picture.
                 ResultChkDialog reswin = new ResultChkDialog(testretvalue == 1,  currentitem.ItemName, (currentitem.IsOutVideo == "O" &&
                                                                                                                             errorcode == 0) ?    
-                            g_TimerCount * 10 : g_TimerCount, bDefaultVideoType);
+                            g_TimerCount * 10 : g_TimerCount, defaultVideoType);
                 // The operator's video choice comes back through this event into g_OutVideoType;
                 // the dialog also raises it on close.
                 reswin.OnVideoCheckEvent += new ResultChkDialog.VideoCheckEvent(RepeaterModule.SetVideoStatus);

@@ -206,9 +206,9 @@ namespace Modules.Repeater
                 else
                     g_StatusTextBlock.Text = txt;
         }
-        public static void SetFocusItem(int itemum)
+        public static void SetFocusItem(int itemNum)
         {
-            g_FocusItem = itemum;
+            g_FocusItem = itemNum;
         }
         public static void SetLogHandler(object LogHandler, object LogExtHandler)
         {
@@ -828,7 +828,7 @@ namespace Modules.Repeater
                             // Items marked "O" expect video type 0, all others expect 2. The type
                             // reported through SetVideoStatus must match or the iteration fails as
                             // Video Output Wrong.
-                            int bDefaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
+                            int defaultVideoType = InitTestItems[i].IsOutVideo == "O" ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
 
                             bool? dlgresult = null;
                             // dlgresult is always true, so the early-exit branch below never runs.
@@ -842,7 +842,7 @@ namespace Modules.Repeater
                                     rtb.ScrollToEnd();
                                 }));
 
-                            if (timeout != 0 || g_SourceError != 0 || g_OutVideoType != bDefaultVideoType)
+                            if (timeout != 0 || g_SourceError != 0 || g_OutVideoType != defaultVideoType)
                             {
                                 Views.NavigationView.SetResult(i, false);
                             }
@@ -859,11 +859,11 @@ namespace Modules.Repeater
                             }
 
                             SinkTE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n",
-                                InitTestItems[i].ItemName, j + 1, (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
+                                InitTestItems[i].ItemName, j + 1, (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == defaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
                             if (SourceTE_core != null)
                                 SourceTE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n",
-                                InitTestItems[i].ItemName, j + 1, (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
-                            res = (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == bDefaultVideoType ? _Test_Result.Pass : _Test_Result.Fail) : _Test_Result.Fail;
+                                InitTestItems[i].ItemName, j + 1, (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == defaultVideoType ? "Passed" : "Video Output Wrong") : "Failed"));
+                            res = (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == defaultVideoType ? _Test_Result.Pass : _Test_Result.Fail) : _Test_Result.Fail;
                             if (SourceTE_core != null)
                                 report.AddTestTrial(InitTestItems[i].ID, res,
                                     SinkTE_core.GetLogPath() + @"\" + logpathhdcp2x + @"\" + SinkTE_core.GetLogFileName(),
@@ -872,7 +872,7 @@ namespace Modules.Repeater
                             // Once an item is marked Failed, it stays Failed for its remaining
                             // iterations, so one failed repeat fails the whole item.
                             InitTestItems[i].TestResult = InitTestItems[i].TestResult == "Failed" ? InitTestItems[i].TestResult :
-                                                        (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Failed") : "Failed";
+                                                        (timeout == 0 && g_SourceError == 0) ? (g_OutVideoType == defaultVideoType ? "Passed" : "Failed") : "Failed";
 
                             if (dlgresult == false)
                             {

@@ -1088,9 +1088,9 @@ namespace Modules.Repeater14
         }
 
         private static int g_FocusItem = -1;
-        public static void SetFocusItem(int itemum)
+        public static void SetFocusItem(int itemNum)
         {
-            g_FocusItem = itemum;
+            g_FocusItem = itemNum;
         }
         public static void SetLogHandler(object LogHandler, object LogExtHandler)
         {
@@ -1760,7 +1760,7 @@ namespace Modules.Repeater14
             int downTestInter = 0;
             int numDownFunc;
             HTMLReportEngine14._Test_Result stat = HTMLReportEngine14._Test_Result.E_Skipped;
-            int bDefaultVideoType = 0;
+            int defaultVideoType = 0;
             for (i = 0; i < InitTestItems.Length; i++)
             {
                 // Group headers have no entry in DownItemFunc, so they are neither run nor listed
@@ -1888,7 +1888,7 @@ namespace Modules.Repeater14
                             // This is the video type the operator is expected to report: good HDCP
                             // video when this item checks video, otherwise no video. A mismatch
                             // with g_OutVideoType fails the trial.
-                            bDefaultVideoType = SinkTE_core.GetCheckingVideo()?(int)_OutVideoTypeEnum.E_GoodVideoWithHDCP:
+                            defaultVideoType = SinkTE_core.GetCheckingVideo()?(int)_OutVideoTypeEnum.E_GoodVideoWithHDCP:
                                 (int)_OutVideoTypeEnum.E_NoVideo;
 
                             bool? dlgresult = true;
@@ -1907,7 +1907,7 @@ namespace Modules.Repeater14
                                                             new Modules.Transmitter14.Views.ResultChkDialog(res == 1?true:false, 
                                                         InitTestItems[i].ItemName, 
                                                         (SinkTE_core.GetCheckingVideo() && error == 0) ? g_TimerCount*10 : g_TimerCount,
-                                                        bDefaultVideoType);
+                                                        defaultVideoType);
 
                                                     // The dialog reports the operator's choice through
                                                     // SetVideoStatus. g_OutVideoType is therefore only
@@ -1926,7 +1926,7 @@ namespace Modules.Repeater14
                                 {
                                     Modules.Repeater14.Views.NavigationView.SetResult(i, false, true);
                                 }
-                                else if (error != 0 || g_SourceError != 0 || (g_OutVideoType != bDefaultVideoType))
+                                else if (error != 0 || g_SourceError != 0 || (g_OutVideoType != defaultVideoType))
                                 {
                                     Modules.Repeater14.Views.NavigationView.SetResult(i, false, false);
                                 }
@@ -1943,7 +1943,7 @@ namespace Modules.Repeater14
                             }
                             SinkTE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n",
                                                         InitTestItems[i].ItemName, testiteration + 1,
-                                                        (error == 0 && g_SourceError == 0) ? (((g_OutVideoType == bDefaultVideoType))?"Passed":"Video Output Wrong") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed"))));
+                                                        (error == 0 && g_SourceError == 0) ? (((g_OutVideoType == defaultVideoType))?"Passed":"Video Output Wrong") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed"))));
 
                             // Video generation is disabled on the source instrument after each
                             // trial. The same verdict line is written to the source log so both
@@ -1953,13 +1953,13 @@ namespace Modules.Repeater14
                                 SourceTE_core.vpg_disable(0, 1);
                                 SourceTE_core.print_result(string.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n",
                                                         InitTestItems[i].ItemName, testiteration + 1,
-                                                        (error == 0 && g_SourceError == 0) ? (((g_OutVideoType == bDefaultVideoType))?"Passed":"Video Output Wrong") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed"))));
+                                                        (error == 0 && g_SourceError == 0) ? (((g_OutVideoType == defaultVideoType))?"Passed":"Video Output Wrong") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed"))));
                             }
 
                             // Same decision as the text verdicts above, except that "Not Judged"
                             // maps to E_Failed here. The report engine gets only Passed, Failed or
                             // Skipped.
-                            report_result = (error == 0 && g_SourceError == 0) ? ((g_OutVideoType == bDefaultVideoType)?HTMLReportEngine14._Test_Result.E_Passed:HTMLReportEngine14._Test_Result.E_Failed) : ((error == err_vside_waiting_limit) ? HTMLReportEngine14._Test_Result.E_Skipped : HTMLReportEngine14._Test_Result.E_Failed);
+                            report_result = (error == 0 && g_SourceError == 0) ? ((g_OutVideoType == defaultVideoType)?HTMLReportEngine14._Test_Result.E_Passed:HTMLReportEngine14._Test_Result.E_Failed) : ((error == err_vside_waiting_limit) ? HTMLReportEngine14._Test_Result.E_Skipped : HTMLReportEngine14._Test_Result.E_Failed);
                             if (SourceTE_core != null)
                             {
                                 // A trial is only added to the report when a source core exists.
@@ -1973,7 +1973,7 @@ namespace Modules.Repeater14
                             // later passing iterations do not overwrite it.
                             InitTestItems[i].TestResult = 
                                     InitTestItems[i].TestResult == "Failed"?InitTestItems[i].TestResult:
-                                        ((error == 0 && g_SourceError == 0) ? ((g_OutVideoType == bDefaultVideoType)?"Passed":"Failed") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed")));
+                                        ((error == 0 && g_SourceError == 0) ? ((g_OutVideoType == defaultVideoType)?"Passed":"Failed") : ((error == err_vside_waiting_limit) ? "Skipped" : ((error == err_impl_limit) ? "Not Judged" : "Failed")));
                             
                             // A dialog closed without a true result aborts the whole run. The
                             // latest trial result is recorded, the source loop is stopped and only

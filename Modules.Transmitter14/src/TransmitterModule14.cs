@@ -253,8 +253,8 @@ namespace Modules.Transmitter14
         /// Holds an index into InitTestItems, or a negative value for none. SetControlHandler reads
         /// it to title the log.
         /// </summary>
-        public static void SetFocusItem(int itemnum){
-            g_FocusItem = itemnum;
+        public static void SetFocusItem(int itemNum){
+            g_FocusItem = itemNum;
         }
 
         // This is for Trigger Test can call from outside.
@@ -512,7 +512,7 @@ namespace Modules.Transmitter14
             UInt32 otp = g_otp;
             int i, j;
             int index = 0;
-            int bDefaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
+            int defaultVideoType = (int)_OutVideoTypeEnum.E_NoVideo;
 
             // Only "source" and "repeater" are accepted here.
             if (dut != "source" && dut != "repeater")
@@ -637,7 +637,7 @@ namespace Modules.Transmitter14
 
                             // The operator's choice must equal this expected type: good video when
                             // video is checked, and no video otherwise.
-                            bDefaultVideoType = TE_core.GetCheckingVideo() ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
+                            defaultVideoType = TE_core.GetCheckingVideo() ? (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP : (int)_OutVideoTypeEnum.E_NoVideo;
 
                             // The dialog is shown only when running off the UI thread. On the UI
                             // thread dlgresult stays true, and g_OutVideoType keeps whatever value
@@ -658,7 +658,7 @@ namespace Modules.Transmitter14
                                         // The countdown is ten times longer when good video is
                                         // expected and there was no error. For example, with
                                         // g_TimerCount = 60 the dialog gets 600 instead of 60.
-                                        ResultChkDialog dlg = new ResultChkDialog((showdlg == (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP), InitTestItems[i].ItemName, TE_core.GetCheckingVideo() && error == 0 ? g_TimerCount * 10 : g_TimerCount, bDefaultVideoType);
+                                        ResultChkDialog dlg = new ResultChkDialog((showdlg == (int)_OutVideoTypeEnum.E_GoodVideoWithHDCP), InitTestItems[i].ItemName, TE_core.GetCheckingVideo() && error == 0 ? g_TimerCount * 10 : g_TimerCount, defaultVideoType);
 
                                         dlg.OnVideoCheckEvent += SetVideoStatus;
                                         dlgresult = dlg.ShowDialog();
@@ -671,7 +671,7 @@ namespace Modules.Transmitter14
                                 {
                                     NavigationView.SetResult(i, false, true);
                                 }
-                                else if (error != 0 || g_OutVideoType != bDefaultVideoType)
+                                else if (error != 0 || g_OutVideoType != defaultVideoType)
                                 {
                                     NavigationView.SetResult(i, false, false);
                                 }
@@ -681,17 +681,17 @@ namespace Modules.Transmitter14
                                 }
                             }
 
-                            TE_core.print_result(String.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n", InitTestItems[i].ItemName, j + 1, error == 0 ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Video Output Wrong") : error == TestSkip ? "Skipped" : error == TestCheck ? "Not Judged" : "Failed"));
+                            TE_core.print_result(String.Format("\r\n================Test Item({0}) Iteration({1}) {2}===============\r\n", InitTestItems[i].ItemName, j + 1, error == 0 ? (g_OutVideoType == defaultVideoType ? "Passed" : "Video Output Wrong") : error == TestSkip ? "Skipped" : error == TestCheck ? "Not Judged" : "Failed"));
 
                             // Skipped iterations are recorded as Incomplete. TestCheck falls
                             // through to Fail in the HTML trial, even though the navigation view
                             // shows it as "Not Judged".
-                            Itemresult = error == 0 ? (g_OutVideoType == bDefaultVideoType ? HTMLReportEngine14._Test_Result._Pass : HTMLReportEngine14._Test_Result._Fail) : error == TestSkip ? HTMLReportEngine14._Test_Result._Incomplete : HTMLReportEngine14._Test_Result._Fail;
+                            Itemresult = error == 0 ? (g_OutVideoType == defaultVideoType ? HTMLReportEngine14._Test_Result._Pass : HTMLReportEngine14._Test_Result._Fail) : error == TestSkip ? HTMLReportEngine14._Test_Result._Incomplete : HTMLReportEngine14._Test_Result._Fail;
                             report.AddTestTrial(InitTestItems[i].ID, Itemresult, TE_core.GetLogPath() + "\\" + logfile + "\\" + TE_core.GetLogFileName() , null);
 
                             // "Failed" is sticky. Once any iteration fails, later passing
                             // iterations cannot change the item's result.
-                            InitTestItems[i].TestResult = (InitTestItems[i].TestResult == "Failed") ? InitTestItems[i].TestResult : (error == 0 ? (g_OutVideoType == bDefaultVideoType ? "Passed" : "Failed") : error == TestSkip ? "Skipped" : error == TestCheck ? "Not Judged" : "Failed");
+                            InitTestItems[i].TestResult = (InitTestItems[i].TestResult == "Failed") ? InitTestItems[i].TestResult : (error == 0 ? (g_OutVideoType == defaultVideoType ? "Passed" : "Failed") : error == TestSkip ? "Skipped" : error == TestCheck ? "Not Judged" : "Failed");
 
                             // Any dialog answer other than true stops the whole run. HPD is
                             // dropped and the TE released, but the method returns without adding

@@ -39,7 +39,7 @@ namespace Modules.Repeater.Views
             InitializeComponent();
             this.DataContext = this;
             Title = title;
-            LableContent.Content = lblContent;
+            LabelContent.Content = lblContent;
             TimerCount = timercount;
             // A negative count leaves the label empty; the first tick then closes the dialog
             // straight away.
