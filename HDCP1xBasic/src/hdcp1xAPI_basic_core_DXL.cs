@@ -184,7 +184,7 @@ VpH4EndAddr =0x33,
         /// set when nothing matches. With compare_rxmsg_header 0 the ID is only read and returned,
         /// and a timeout is reported as "Message not received".
         /// </summary>
-        public uint rx_msg_header(ArrayList msg, ref uint recevied_msg_id, devstruct dev,  double time_out = 10000, uint tag_no_change = 1, uint check_rx_done_flag = 1, uint compare_rxmsg_header = 1){
+        public uint rx_msg_header(ArrayList msg, ref uint received_msg_id, devstruct dev,  double time_out = 10000, uint tag_no_change = 1, uint check_rx_done_flag = 1, uint compare_rxmsg_header = 1){
 
             double time_start = get_time_ms(dev,REAL_TIME_ADDR);
             uint result=0;
@@ -199,7 +199,7 @@ VpH4EndAddr =0x33,
             result = rxmsg_header_received_irq( msg, dev, time_out, 1, check_rx_done_flag, wrong_msg_header);
             
             // Any timeout, disconnect or rx-done error returns before the ID is read, so
-            // recevied_msg_id is left unchanged.
+            // received_msg_id is left unchanged.
             if(result != 0) return result;
             //--------
 
@@ -208,7 +208,7 @@ VpH4EndAddr =0x33,
             }
             //received_msg_header
             if(RXMSGID_BUF_USE != 0){
-                recevied_msg_id = FXintf.wregRead(dev.regbase + RXMSGID_BUF_DATA_ADDR);
+                received_msg_id = FXintf.wregRead(dev.regbase + RXMSGID_BUF_DATA_ADDR);
                 // tag_no_change = 1 leaves the buffered ID in place so a later call can read the
                 // same header again.
                 if(tag_no_change == 0){
@@ -218,16 +218,16 @@ VpH4EndAddr =0x33,
                 if(tag_no_change == 1){
                     // The separate read address returns the ID without clearing it, while a read
                     // of RXMSG_RADDR clears it (see rx_msg_header_clear).
-                    recevied_msg_id = FXintf.wregRead(dev.regbase + RXMSG_RADDR_WT_TAGCHANGE) & 0xff;
+                    received_msg_id = FXintf.wregRead(dev.regbase + RXMSG_RADDR_WT_TAGCHANGE) & 0xff;
                 }else{
-                    recevied_msg_id = FXintf.wregRead(dev.regbase + RXMSG_RADDR) & 0xff;
+                    received_msg_id = FXintf.wregRead(dev.regbase + RXMSG_RADDR) & 0xff;
                 }
             }
             
             for (int i=0; i < msg.Count; i++){
                 if ( msg[i] != ""){
                     // Index 0 is never a match, even when it is listed.
-                    if ((Convert.ToInt32( msg[i]) != 0)  && (msg_id[Convert.ToInt32( msg[i])] == recevied_msg_id)){
+                    if ((Convert.ToInt32( msg[i]) != 0)  && (msg_id[Convert.ToInt32( msg[i])] == received_msg_id)){
                         wrong_msg_header = 0;
                         break;
                     }
@@ -244,15 +244,15 @@ VpH4EndAddr =0x33,
 
                 // IDs of 21 and above fall outside msg_name_by_ID, so they are reported as unknown
                 // and never used as an index.
-                if (recevied_msg_id >= 21) {
+                if (received_msg_id >= 21) {
                     print_result(string.Format("UNKNOWN message)\r\n"));
                     return result;
                 }
 
-                if (msg_name_by_ID[recevied_msg_id] != "")
-                    print_result(string.Format("received_msg_name({0})\r\n",msg_name_by_ID[recevied_msg_id]));	//received_msg_name
+                if (msg_name_by_ID[received_msg_id] != "")
+                    print_result(string.Format("received_msg_name({0})\r\n",msg_name_by_ID[received_msg_id]));	//received_msg_name
                 else
-                    print_result(string.Format("received_msg_id({0})\r\n",recevied_msg_id));					//received_msg_id
+                    print_result(string.Format("received_msg_id({0})\r\n",received_msg_id));					//received_msg_id
             }
             return result;
         }

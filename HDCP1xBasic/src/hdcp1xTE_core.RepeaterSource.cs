@@ -143,7 +143,7 @@ namespace HDCP1xBasic
                 return Ret;
 
             print_log("\r\n");
-            return source_128Frame_ComapreRi(bShortRead, 5, bWriteAinfo & Sink11Features_Support);
+            return source_128Frame_CompareRi(bShortRead, 5, bWriteAinfo & Sink11Features_Support);
         }
 
         /// <summary>

@@ -208,7 +208,7 @@ namespace HDCP1xBasic
 
 
 
-        uint source_128Frame_ComapreRi(uint bShortRead = 1, uint compareTimes = 5, uint bReadPjp = 0)
+        uint source_128Frame_CompareRi(uint bShortRead = 1, uint compareTimes = 5, uint bReadPjp = 0)
         {
             uint status = 0;
             uint R1 = 0;
@@ -664,7 +664,7 @@ namespace HDCP1xBasic
 
             print_log("\r\n");
             if (b128FrameRead != 0)
-                status = source_128Frame_ComapreRi(bShortRead, RiCompareTimes, (uint)(bWriteAinfo & Sink11Features_Support));
+                status = source_128Frame_CompareRi(bShortRead, RiCompareTimes, (uint)(bWriteAinfo & Sink11Features_Support));
             else
                 status = source_2s_CompareRi(bShortRead, RiCompareTimes);
 
@@ -818,7 +818,7 @@ namespace HDCP1xBasic
 
             print_log("\r\n");
             if (b128FrameRead != 0)
-                status = source_128Frame_ComapreRi(bShortRead, 5);
+                status = source_128Frame_CompareRi(bShortRead, 5);
             else
                 status = source_2s_CompareRi(bShortRead, 5);
 
@@ -903,7 +903,7 @@ namespace HDCP1xBasic
 
             print_log("\r\n");
             if (b128FrameRead != 0)
-                status = source_128Frame_ComapreRi(bShortRead, 5);
+                status = source_128Frame_CompareRi(bShortRead, 5);
             else
                 status = source_2s_CompareRi(bShortRead, 5);
 
@@ -1013,7 +1013,7 @@ namespace HDCP1xBasic
 
             print_log("\r\n");
             if (b128FrameRead != 0)
-                status = source_128Frame_ComapreRi(bShortRead, 5);
+                status = source_128Frame_CompareRi(bShortRead, 5);
             else
                 status = source_2s_CompareRi(bShortRead, 5);
 

@@ -978,7 +978,7 @@ namespace HDCP1xBasic
         /// An and Km are each split over two 32-bit registers, low word first. For a repeater, bit
         /// 30 is set in the high-word write of Km.
         /// </summary>
-        private uint source_HdcpEng_Start(UInt64 An, UInt64 Bksv, UInt64[] TxKey, ref UInt64 Km, UInt64 bReapter = 0)
+        private uint source_HdcpEng_Start(UInt64 An, UInt64 Bksv, UInt64[] TxKey, ref UInt64 Km, UInt64 bRepeater = 0)
         {
             FXintf.wregWrite(0x809, (uint)An);
             FXintf.wregWrite(0x80a, (uint)(An >> 32));
@@ -986,7 +986,7 @@ namespace HDCP1xBasic
             Km = FXintf.GetKm(TxKey, Bksv);
             print_result(string.Format("{0,-4}Km : 0x{1:x}\r\n", "", Km));
             FXintf.wregWrite(0x80B, (uint)Km);
-            if (bReapter != 0)
+            if (bRepeater != 0)
                 FXintf.wregWrite(0x80C, (uint)((1 << 30) | (Km >> 32)));
             else
                 FXintf.wregWrite(0x80C, (uint)(Km >> 32));
