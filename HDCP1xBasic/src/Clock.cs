@@ -21,9 +21,9 @@ namespace HDCP1xBasic
         private uint CNST_FREQ_MASK;
 
 #if HDCP2X
-        private hdcp2xTE_core g_hdcp2xTE_core = null;
+        private hdcp2xTE_core g_TE_Core = null;
 #else
-        private hdcp1xTE_core g_hdcp2xTE_core = null;
+        private hdcp1xTE_core g_TE_Core = null;
 #endif
 
         //=================================
@@ -35,7 +35,7 @@ namespace HDCP1xBasic
         public Clock(FX2intf intf_p, hdcp1xTE_core pParent)
 #endif
         {
-            g_hdcp2xTE_core = pParent;
+            g_TE_Core = pParent;
 
             //=============================
             // Static variable
@@ -129,7 +129,7 @@ namespace HDCP1xBasic
             else if ((F2 >= 1044) && (F2 <= 1600))  LF = 4;
             else
             {   // Shouldn't really occur due to VCO range limits otherwise.
-                g_hdcp2xTE_core.print_log(string.Format("Error: Can't make Pixel clock.(Pt:{0}, Qt:{1})", F2, F1));
+                g_TE_Core.print_log(string.Format("Error: Can't make Pixel clock.(Pt:{0}, Qt:{1})", F2, F1));
                 return 0; // Error: can't make dot clock
             }
 
@@ -152,7 +152,7 @@ namespace HDCP1xBasic
             // P is unsigned, so F2 below 6 would wrap to a huge value and fail here as well.
             if (P > 1023)    // (P is 10 bits)
             {   // out of PLL frequency range(423-700 MHz) for frequency 'F2'
-                g_hdcp2xTE_core.print_log(string.Format("Error: Can't make Pixel clock.(P:{0})", P));
+                g_TE_Core.print_log(string.Format("Error: Can't make Pixel clock.(P:{0})", P));
                 return 0; // Error: can't make dot clock
             }
           
@@ -193,7 +193,7 @@ namespace HDCP1xBasic
             // The reference is passed as 24*1000 = 24000, so clka, clkb and clkc must be in the
             // same thousandth-of-reference units.
             if (pll_PQ((CNST_REF_CK_FREQ * 1000), clka, ref Div, ref LF, ref PO, ref P, ref Q) == 0)
-                g_hdcp2xTE_core.print_result(string.Format("Failed Syn1 CLKA PLL set!!!"));
+                g_TE_Core.print_result(string.Format("Failed Syn1 CLKA PLL set!!!"));
             else
             {
                 // Three-byte PLL word: Q, low 8 bits of P, then bit 6 set with LF in bits 3-5, PO
@@ -218,7 +218,7 @@ namespace HDCP1xBasic
                 //  Set the CLK2 Freq.
                 //-----------------------
                 if (pll_PQ((CNST_REF_CK_FREQ * 1000), clkb, ref Div1, ref LF, ref PO, ref P, ref Q) == 0)
-                    g_hdcp2xTE_core.print_result(string.Format("Failed Syn1 CLKB PLL set!!!"));
+                    g_TE_Core.print_result(string.Format("Failed Syn1 CLKB PLL set!!!"));
                 else
                 {
                     D[0] = (byte)Q;
@@ -231,7 +231,7 @@ namespace HDCP1xBasic
                     //  Set the CLK3 Freq.
                     //-----------------------
                     if (pll_PQ((CNST_REF_CK_FREQ * 1000), clkc, ref Div2, ref LF, ref PO, ref P, ref Q) == 0)
-                        g_hdcp2xTE_core.print_result(string.Format("Failed Syn1 CLKC PLL set!!!"));
+                        g_TE_Core.print_result(string.Format("Failed Syn1 CLKC PLL set!!!"));
                     else
                     {
                         D[0] = (byte)Q;
@@ -297,13 +297,13 @@ namespace HDCP1xBasic
             string HDMI3 = GetClockFreq(558);
 
             
-            g_hdcp2xTE_core.print_result(string.Format("-- Clock Information =================================================\r\n"));
-            g_hdcp2xTE_core.print_result(string.Format("-- HDMI Sub : (Rx){0}, (Tx){1}\r\n", Freq6, Freq7));
-            g_hdcp2xTE_core.print_result(string.Format("-- HDMI Side: (0){0}, (1){1}, (2){2}, (3){3}\r\n", HDMI0, HDMI1, HDMI2, HDMI3));
-            g_hdcp2xTE_core.print_result(string.Format("-- CLKA: {0}MHz, {1}MHz\r\n", Freq0, Freq3));
-            g_hdcp2xTE_core.print_result(string.Format("-- CLKB: {0}MHz, {1}MHz\r\n", Freq1, Freq4));
-            g_hdcp2xTE_core.print_result(string.Format("-- CLKC: {0}MHz, {1}MHz\r\n", Freq2, Freq5));
-            g_hdcp2xTE_core.print_result(string.Format("-- Clock Information =================================================\r\n"));
+            g_TE_Core.print_result(string.Format("-- Clock Information =================================================\r\n"));
+            g_TE_Core.print_result(string.Format("-- HDMI Sub : (Rx){0}, (Tx){1}\r\n", Freq6, Freq7));
+            g_TE_Core.print_result(string.Format("-- HDMI Side: (0){0}, (1){1}, (2){2}, (3){3}\r\n", HDMI0, HDMI1, HDMI2, HDMI3));
+            g_TE_Core.print_result(string.Format("-- CLKA: {0}MHz, {1}MHz\r\n", Freq0, Freq3));
+            g_TE_Core.print_result(string.Format("-- CLKB: {0}MHz, {1}MHz\r\n", Freq1, Freq4));
+            g_TE_Core.print_result(string.Format("-- CLKC: {0}MHz, {1}MHz\r\n", Freq2, Freq5));
+            g_TE_Core.print_result(string.Format("-- Clock Information =================================================\r\n"));
         }
 
         /// <summary>

@@ -842,14 +842,14 @@ namespace HDCP1xBasic
             if ((Ret = source_ReadBCaps(ref BCaps, 1, Sink11Features_Support, 3, 0, 1, 0)) != 0)
                 return Ret;
 
-            UInt64 Ri = 0;
-            if ((Ret = source_HdcpEng_Start(An, Bksv, TxKey, ref Ri, bRepeater)) != 0)
+            UInt64 Km = 0;
+            if ((Ret = source_HdcpEng_Start(An, Bksv, TxKey, ref Km, bRepeater)) != 0)
                 return Ret;
 
-            if ((Ret = source_CompareR0(An, Ri, bRepeater, bShortRead, b128FrameRead)) != 0)
+            if ((Ret = source_CompareR0(An, Km, bRepeater, bShortRead, b128FrameRead)) != 0)
                 return Ret;
 
-            if ((Ret = calculate_M0(An, Ri, ref M0, bRepeater, bShortRead, b128FrameRead)) != 0)
+            if ((Ret = calculate_M0(An, Km, ref M0, bRepeater, bShortRead, b128FrameRead)) != 0)
                 return Ret;
 
             // Optionally restarts the timer after M0, so later repeater timing counts from the end

@@ -889,7 +889,7 @@ namespace HDCP1xBasic
                 }
             }
 
-            ulong nAksv = 0; //the number of one in 40 bits Bksv
+            ulong nBksvOnes = 0; //the number of one in 40 bits Bksv
             Bksv = nBksv;
 
             if (Main_StopWatch == null)
@@ -901,9 +901,9 @@ namespace HDCP1xBasic
             // Counts ones over bits 0..39 only; higher bits of the 64-bit value are ignored.
             for (int nTmp = 0; nTmp < 40; nTmp++)
             {
-                nAksv = nAksv + ((Bksv >> nTmp) & 1);
+                nBksvOnes = nBksvOnes + ((Bksv >> nTmp) & 1);
             }
-            if (nAksv != 20)
+            if (nBksvOnes != 20)
             {
                 print_result(string.Format("{0,-4}Error[ReadBksv]: Not contain 20 ones in Bksv! (Refer to 'Ref-2C-6')\r\n", ""));
                 return Error_source_test;
