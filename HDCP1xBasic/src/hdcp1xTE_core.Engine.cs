@@ -39,14 +39,14 @@ namespace HDCP1xBasic {
             if (g_init_verbose > 0) {
                 print_log(String.Format("{2,-4}{0}::{1}\r\n", dev.DevName, MethodBase.GetCurrentMethod().Name, "")); // 01/16/2014 method get
             }
-            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDCP_TE_EN);
+            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDCP_TE_EN);
             return 0;
         }
         public unsafe UInt32 disable_te(devstruct dev) {
             if (g_init_verbose > 0) {
                 print_log(String.Format("{2,-4}{0}::{1}\r\n", dev.DevName, MethodBase.GetCurrentMethod().Name, "")); // 01/16/2014 method get
             }
-            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDCP_TE_EN);
+            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDCP_TE_EN);
             return 0;
         }
 
@@ -58,7 +58,7 @@ namespace HDCP1xBasic {
             // A time of 0 disables the check. A real time equal to the limit passes.
             if (time != 0) {
                 UInt32 real_time = get_msg_time(dev);
-                if (real_time > (UInt32)time) {
+                if (real_time > time) {
                     print_result(String.Format("time_check Error: {0},time({1}),real({2} ms)\r\n", msg_name, time, real_time));
                     return (Error_time_check);
                 } else {
@@ -417,11 +417,11 @@ namespace HDCP1xBasic {
         public unsafe UInt32 hdmi_connected(devstruct dev, int not_set_rx_ready = 0, UInt32 wait_hpd_gap = 1, UInt32 Use_RTLHPD = 0) {
             // The encryption-clear pulse, the HPD gap wait, the FIFO init, rx ready and the
             // connect bit all run only when the connected bit is currently clear, or after an RTL HPD pulse.
-            if (Use_RTLHPD != 0 || ((FXintf.wregRead(dev.regbase + C_RADDR) >> (int)CR_HDMI_CONNECTED) & 0x1) == 0) { // only run first 3 steps if wasn't connected.
+            if (Use_RTLHPD != 0 || ((FXintf.wregRead(dev.regbase + C_RADDR) >> CR_HDMI_CONNECTED) & 0x1) == 0) { // only run first 3 steps if wasn't connected.
 
                 // CR 20984
                 if (g_HDCP_EN_CLR == 1) {
-                    FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDCP_ENCRYPT_EN_CLR);
+                    FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDCP_ENCRYPT_EN_CLR);
                 }
 
                 //temporary code for changing HPD time < 40ms
@@ -433,14 +433,14 @@ namespace HDCP1xBasic {
 
                 // CR 20984
                 if (g_HDCP_EN_CLR == 1) {
-                    FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDCP_ENCRYPT_EN_CLR);
+                    FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDCP_ENCRYPT_EN_CLR);
                 }
 
                 ddc_rx_fifo_init(dev);
                 if (not_set_rx_ready == 0) {
                     set_side_rx_ready();
                 }
-                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDMI_CONNECTED);
+                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDMI_CONNECTED);
             }
             // This runs on every call, even when already connected, so TE_Status and all captured
             // times and values are zeroed each time.
@@ -459,16 +459,16 @@ namespace HDCP1xBasic {
             // and the connected bit is set afterwards.
             if (Use_RTLHPD != 0) {
                 FXintf.wregWrite(dev.regbase + 0x70, CLKA_freq * g_HPD_time);  // 70ms := 7000000kHz, 75MHz := 0x047868c0, 120ms := 0x07735940, 150ms := 0x08f0d180
-                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDMI_CONNECT_TOGGLE);  //#1
-                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDMI_CONNECT_TOGGLE);  //#2
-                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDMI_CONNECTED);  //#3
+                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDMI_CONNECT_TOGGLE);  //#1
+                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDMI_CONNECT_TOGGLE);  //#2
+                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDMI_CONNECTED);  //#3
             } else {
                 // In the software path, the connected bit is cleared first. Register 0x70 gets
                 // CLKA_freq only, and the toggle bit is then cleared and set.
-                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDMI_CONNECTED);
+                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDMI_CONNECTED);
                 FXintf.wregWrite(dev.regbase + 0x70, CLKA_freq); // 70ms := 7000000kHz, 75MHz := 0x047868c0, 120ms := 0x07735940, 150ms := 0x08f0d180
-                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDMI_CONNECT_TOGGLE);  //#1
-                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDMI_CONNECT_TOGGLE);  //#2
+                FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDMI_CONNECT_TOGGLE);  //#1
+                FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDMI_CONNECT_TOGGLE);  //#2
             }
             if (RXMSGID_BUF_USE != 0) {
                 rx_msg_buf_init(dev);
@@ -480,9 +480,9 @@ namespace HDCP1xBasic {
             if (HpdValue == 0) {
                 // This uses the fixed base 0x3000 rather than a device's regbase, and only the
                 // connected bit is changed.
-                FXintf.wregWrite(0x3000 + C_RADDR, RESET | 1U << (int)CR_HDMI_CONNECTED);  //#3
+                FXintf.wregWrite(0x3000 + C_RADDR, RESET | 1U << CR_HDMI_CONNECTED);  //#3
             } else {
-                FXintf.wregWrite(0x3000 + C_RADDR, SET | 1U << (int)CR_HDMI_CONNECTED);  //#3
+                FXintf.wregWrite(0x3000 + C_RADDR, SET | 1U << CR_HDMI_CONNECTED);  //#3
             }
             return 0;
         }
@@ -495,7 +495,7 @@ namespace HDCP1xBasic {
             // The frame counter is zeroed before the cipher enable bit is set, so counting starts
             // from the enable.
             FXintf.wregWrite(dev.regbase + AES_NEW_FRAME_CNT_ADDR, 0x0);
-            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_HDCP_CIPHER_EN);
+            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_HDCP_CIPHER_EN);
 
             //InfoFrame
             UInt32 Read_regval = FXintf.wregRead(0x00000723);
@@ -511,7 +511,7 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{2,-4}{0}::{1}\r\n", dev.DevName, MethodBase.GetCurrentMethod().Name, ""));
             }
-            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_HDCP_CIPHER_EN);
+            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_HDCP_CIPHER_EN);
 
             //InfoFrame
             UInt32 Read_regval = FXintf.wregRead(0x00000723);
@@ -532,11 +532,11 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{2,-4}{0}::{1}\r\n", dev.DevName, MethodBase.GetCurrentMethod().Name, ""));
             }
-            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << (int)CR_REAUTH_REQ);
+            FXintf.wregWrite(dev.regbase + C_RADDR, SET | 1U << CR_REAUTH_REQ);
             return 0;
         }
         public unsafe UInt32 hdcp_reset_REAUTH_REQ(devstruct dev) {
-            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << (int)CR_REAUTH_REQ);
+            FXintf.wregWrite(dev.regbase + C_RADDR, RESET | 1U << CR_REAUTH_REQ);
             return 0;
         }
 
@@ -556,7 +556,7 @@ namespace HDCP1xBasic {
 
             double start_time = get_time_ms(dev, REAL_TIME_ADDR);
             // wait until HDMI connected
-            while (((FXintf.wregRead(dev.regbase + S_RADDR) >> (int)SR_HDMI_CONNECTED) & 0x1) == 0) {
+            while (((FXintf.wregRead(dev.regbase + S_RADDR) >> SR_HDMI_CONNECTED) & 0x1) == 0) {
 
                 // A time_out of 0 or less polls forever until the connected bit is set.
                 if (time_out > 0 && ((get_time_ms(dev, REAL_TIME_ADDR) - start_time) > (double)time_out)) {
@@ -599,20 +599,20 @@ namespace HDCP1xBasic {
         public unsafe UInt32 check_hdmi_connected(devstruct dev) {
             UInt32 rd_data;
             rd_data = FXintf.wregRead(dev.regbase + S_RADDR);
-            return (rd_data >> (int)SR_HDMI_CONNECTED) & 0x1;
+            return (rd_data >> SR_HDMI_CONNECTED) & 0x1;
         }
 
         public unsafe UInt32 check_reauth_req(devstruct dev) {
             uint rd_data;
             rd_data = FXintf.wregRead(dev.regbase + S_RADDR);
-            return (rd_data >> (int)SR_REAUTH_REQ) & 0x1;
+            return (rd_data >> SR_REAUTH_REQ) & 0x1;
         }
 
         //------------------------
         //  check hdmi video
         //------------------------
         public unsafe UInt32 check_hdmi_video_running(string dir, devstruct dev, UInt32 time_out = 0) {
-            if (((FXintf.wregRead(dev.regbase + S_RADDR) >> (int)SR_VIDEO_TIMING_DETECT) & 0x1) == 0) {
+            if (((FXintf.wregRead(dev.regbase + S_RADDR) >> SR_VIDEO_TIMING_DETECT) & 0x1) == 0) {
                 print_result(String.Format("Warning: Video has to be running (Ref-1A-2)\r\n"));
                 return (Error_video_running);
             }
@@ -631,7 +631,7 @@ namespace HDCP1xBasic {
         public unsafe UInt32 check_hdcp_enable(devstruct dev, int min_time = 200, int max_time = 250) {
             double start_time = get_time_ms(dev, REAL_TIME_ADDR);
             // With max_time 0, the call fails at once unless encryption is already on.
-            while (((FXintf.wregRead(dev.regbase + S_RADDR) >> (int)SR_HDCP_ENCRYPT_EN) & 0x1) == 0) {
+            while (((FXintf.wregRead(dev.regbase + S_RADDR) >> SR_HDCP_ENCRYPT_EN) & 0x1) == 0) {
                 if (max_time != 0) {
                     if ((get_time_ms(dev, REAL_TIME_ADDR) - start_time > (double)max_time) && max_time != 0) {
                         print_result(String.Format("Error: (Time out) HDCP is not enabled\r\n"));
@@ -649,7 +649,7 @@ namespace HDCP1xBasic {
 
             // The window check is skipped if either bound is 0.
             if ((transmit_time < min_time || transmit_time > max_time) && (min_time != 0 && max_time != 0)) {
-                print_result(String.Format("Error: HDCP encryption has to be enabled({0}ms) between {1}ms and {2}ms (Ref-1A-6)\r\n", (double)transmit_time, min_time, max_time));
+                print_result(String.Format("Error: HDCP encryption has to be enabled({0}ms) between {1}ms and {2}ms (Ref-1A-6)\r\n", transmit_time, min_time, max_time));
                 return (Error_hdcp_enable);
             }
             return 0;
@@ -659,7 +659,7 @@ namespace HDCP1xBasic {
         //------------------------
         public unsafe UInt32 check_repeater(string dir, devstruct dev, UInt32 time_out = 0) {
             UInt32 rd_data;
-            rd_data = (FXintf.wregRead(dev.regbase + RX_SIDE_INFO) >> (int)RSI_REPEATER) & 0x1;
+            rd_data = (FXintf.wregRead(dev.regbase + RX_SIDE_INFO) >> RSI_REPEATER) & 0x1;
             // This is the repeater flag written into RxCaps, compared with the one the hardware
             // reports. Any mismatch is an error.
             UInt32 rd_data2 = FXintf.AHBReadByte(dev.ahb_sel, RxCaps_addr + 2) & 0x1;
@@ -726,7 +726,7 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, "")); // 01/06/2014 show
             }
-            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, SET | 1U << (int)SIC_RX_DONE);
+            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, SET | 1U << SIC_RX_DONE);
             return 0;
         }
 
@@ -734,7 +734,7 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, "")); // 01/06/2014 show
             }
-            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, SET | 1U << (int)SIC_RX_READY);
+            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, SET | 1U << SIC_RX_READY);
             return 0;
         }
 
@@ -742,7 +742,7 @@ namespace HDCP1xBasic {
             if (g_verbose > 0) {
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, "")); // 01/06/2014 show
             }
-            FXintf.wregWrite(source.regbase + SIDE_INFO_CR, SET | 1U << (int)SIC_TX_READY);
+            FXintf.wregWrite(source.regbase + SIDE_INFO_CR, SET | 1U << SIC_TX_READY);
             return 0;
         }
 
@@ -761,7 +761,7 @@ namespace HDCP1xBasic {
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, "")); // 01/06/2014 show
             }
 
-            FXintf.wregWrite(source.regbase + SIDE_INFO_CR, RESET | 1U << (int)SIC_RX_READY);
+            FXintf.wregWrite(source.regbase + SIDE_INFO_CR, RESET | 1U << SIC_RX_READY);
             return 0;
         }
 
@@ -771,7 +771,7 @@ namespace HDCP1xBasic {
             }
 
             // Only the rx done and rx ready bits are cleared, and on the extsource base.
-            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, RESET | (1U << (int)SIC_RX_DONE) | (1U << (int)SIC_RX_READY));
+            FXintf.wregWrite(extsource.regbase + SIDE_INFO_CR, RESET | (1U << SIC_RX_DONE) | (1U << SIC_RX_READY));
             return 0;
         }
 
@@ -793,12 +793,12 @@ namespace HDCP1xBasic {
 
         public UInt32 check_side_rx_done() {
 
-            return (FXintf.wregRead(source.regbase + SIDE_INFO_CR) >> (int)SIC_RX_DONE) & 0x1;
+            return (FXintf.wregRead(source.regbase + SIDE_INFO_CR) >> SIC_RX_DONE) & 0x1;
 
         }
         public UInt32 check_side_rx_ready() {
 
-            return (FXintf.wregRead(source.regbase + SIDE_INFO_CR) >> (int)SIC_RX_READY) & 0x1;
+            return (FXintf.wregRead(source.regbase + SIDE_INFO_CR) >> SIC_RX_READY) & 0x1;
 
         }
 
@@ -809,7 +809,7 @@ namespace HDCP1xBasic {
 
         public UInt32 wait_side_rx_done_clear() {
             double start_time = get_time_ms(sink, REAL_TIME_ADDR);
-            while ((FXintf.wregRead(extsource.regbase + SIDE_INFO_CR) >> (int)SIC_RX_DONE & 1) == 1) {
+            while ((FXintf.wregRead(extsource.regbase + SIDE_INFO_CR) >> SIC_RX_DONE & 1) == 1) {
                 // After 15 s on the sink's clock, this logs an error and returns Error_time_check.
                 if (get_time_ms(sink, REAL_TIME_ADDR) - start_time > 15000) {
                     print_result(String.Format("Error: (Time out){0} ({1})\r\n", MethodBase.GetCurrentMethod().Name, 15000));

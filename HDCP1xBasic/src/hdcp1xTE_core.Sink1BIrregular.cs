@@ -535,7 +535,7 @@ namespace HDCP1xBasic
         private uint sink_1B_04a()
         {
             // Uses the full device count with depth capped at 7.
-            return sink_1B_04(g_max_ksv, (g_max_ksv >= 7) ? (uint)7 : g_max_ksv);
+            return sink_1B_04(g_max_ksv, (g_max_ksv >= 7) ? 7 : g_max_ksv);
         }
         private uint sink_1B_04b()
         {

@@ -399,7 +399,7 @@ namespace HDCP1xBasic
                 status = source_ReadBCaps(ref bCaps, bRepeater, g_sink_1_1_feature_supported,1,1,1,0);
                 // This runs before the status check, so the repeater flag always follows bit 0x40
                 // of the Bcaps just read and replaces the caller's value.
-                bRepeater = (bCaps & (byte)(0x40)) == 0 ? 0u : 1u;
+                bRepeater = (bCaps & BCAPS_REPEATER_MASK) == 0 ? 0u : 1u;
 
                 // Any failure in the first part jumps back to the top of the outer loop, which
                 // disables video and HDCP and starts over. There is no retry limit. The loop ends
@@ -435,7 +435,7 @@ namespace HDCP1xBasic
                 hdcp_enable(source);
 
                
-                    if ((bCaps & (byte)(0x40)) != 0)
+                    if ((bCaps & BCAPS_REPEATER_MASK) != 0)
                     {
 
                         Sub_RepStopWatch.Restart();
@@ -459,7 +459,7 @@ namespace HDCP1xBasic
                             }
    
 
-                            if ((bCaps & (byte)(0x20)) != 0)
+                            if ((bCaps & BCAPS_READY_MASK) != 0)
                             {
 
                                 // The device count is the low 7 bits of bstatus, so 0..127, and
@@ -532,7 +532,7 @@ namespace HDCP1xBasic
 
                             }
 
-                            if ((bstatus & (uint)0x800) != 0)
+                            if ((bstatus & 0x800) != 0)
                             {
                                 hdcp_disable(source);
 
@@ -542,7 +542,7 @@ namespace HDCP1xBasic
                                 break;
                             }
 
-                            if ((bstatus & (uint)0x80) != 0)
+                            if ((bstatus & 0x80) != 0)
                             {
                                 hdcp_disable(source);
 
@@ -664,7 +664,7 @@ namespace HDCP1xBasic
 
             print_log("\r\n");
             if (b128FrameRead != 0)
-                status = source_128Frame_CompareRi(bShortRead, RiCompareTimes, (uint)(bWriteAinfo & Sink11Features_Support));
+                status = source_128Frame_CompareRi(bShortRead, RiCompareTimes, bWriteAinfo & Sink11Features_Support);
             else
                 status = source_2s_CompareRi(bShortRead, RiCompareTimes);
 

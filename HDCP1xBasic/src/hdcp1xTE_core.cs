@@ -996,10 +996,10 @@ namespace HDCP1xBasic
             UInt32 Reg80cValue = FXintf.wregRead(0x80C);
             if ((Reg80cValue & (1 << 28)) != 0)
             {
-                source_WregWriteBit((uint)0x80C, (1 << 26), (1 << 26));
-                source_WregWriteBit((uint)0x80C, (1 << 24), (1 << 24));
-                source_WregWriteBit((uint)0x80C, (1 << 25), (1 << 25));
-                source_WregWriteBit((uint)0x80C, (1 << 27), (1 << 27));
+                source_WregWriteBit(0x80C, (1 << 26), (1 << 26));
+                source_WregWriteBit(0x80C, (1 << 24), (1 << 24));
+                source_WregWriteBit(0x80C, (1 << 25), (1 << 25));
+                source_WregWriteBit(0x80C, (1 << 27), (1 << 27));
             }
 
             print_log(string.Format("{0,-4}The first part of authentication has started\r\n", ""));
