@@ -257,7 +257,6 @@ namespace HDCP1xBasic
             UInt32 i;
             UInt32 ReadAddr;
             UInt32 ReadData;
-            UInt32 Status = 0;
 
             reg_casc_exceed = 0;
             reg_dev_exceed = 0;
@@ -318,8 +317,7 @@ namespace HDCP1xBasic
                 if (g_WriteAnCount >= g_WriteAnMax)
                     break;
 
-                Status = check_status(true);
-                VideoStatus = Status;
+                VideoStatus = check_status(true);
                 // Any of the low four VideoStatus bits set aborts monitoring.
                 if ((VideoStatus & 0xf) != 0)
                 {

@@ -479,9 +479,9 @@ namespace HDCP1xBasic
                                     status = source_ReadVp(ref VpFromSink);
                                     if (status != 0) break;
 
-                                    ulong R1 = new ulong();
-                                    ulong R0 = new ulong();
-                                    ulong M0 = new ulong();
+                                    ulong R1 = 0;
+                                    ulong R0 = 0;
+                                    ulong M0 = 0;
                                     // Only M0 is used from this call, as the tail of the SHA-1
                                     // input. Its return status is not checked.
                                     FXintf.HDCPAuthenticationCal(Km, bRepeater, An, ref R1, ref R0, ref M0);
@@ -514,8 +514,7 @@ namespace HDCP1xBasic
                                         // the compare with the sink's V'.
                                         for (int j = 0; j < 2; j++)
                                         {
-                                            byte temp = new byte();
-                                            temp = tempxx[(4 * i) + j];
+                                            byte temp = tempxx[(4 * i) + j];
                                             tempxx[(4 * i) + j] = tempxx[(4 * i) + 3 - j];
                                             tempxx[(4 * i) + 3 - j] = temp;
                                         }

@@ -419,8 +419,7 @@ namespace HDCP1xBasic
         /// </summary>
         uint source_sp04()
         {
-            byte[] pBytes = new byte[8];
-            byte[] chVal = pBytes;
+            byte[] chVal = new byte[8];
             uint ret = 0;
 
             int[] TestRegAdds = new int[] { 0x005, 0x00B, 0x016, 0x034, 0x044 };
@@ -566,8 +565,7 @@ namespace HDCP1xBasic
         /// </summary>
         uint source_sp05()
         {
-            byte[] pBytes = new byte[5];
-            byte[] chVal = pBytes;
+            byte[] chVal = new byte[5];
             uint ret = 0;
             int LastMS = 0;
             ret = FXintf.ReadKSV(ref chVal);
@@ -716,8 +714,7 @@ namespace HDCP1xBasic
         uint source_ReadBStatus(ref UInt32 BStatus, uint reTryTimes = 3)
         {
             uint ret = 0;
-            byte[] pBytes = new byte[2];
-            byte[] BStatusAry = pBytes;
+            byte[] BStatusAry = new byte[2];
             ret = FXintf.ReadBstatus(ref BStatusAry);
             while (ret != 0 && reTryTimes != 0)
             {
@@ -751,8 +748,7 @@ namespace HDCP1xBasic
         uint source_ReadRepeaterKSV(ref byte[] KSV, uint devcnt, uint reTryTimes = 3)
         {
             uint ret = 0;
-            byte[] pBytes = new byte[5 * devcnt];
-            byte[] List = pBytes;
+            byte[] List = new byte[5 * devcnt];
             ret = FXintf.RepReadKSV(ref List, devcnt);
             if (ret != 0)
             {
