@@ -137,8 +137,8 @@ namespace HDCP1xBasic
                 #endregion
                 #region Dummy Repeater
                 case 23:
-                    // The r0p mask is set only for the duration of this case and cleared at line
-                    // 119. The 1.4 enable bit stays set afterwards.
+                    // The r0p mask is set only for the duration of this case and cleared at its
+                    // end. The 1.4 enable bit stays set afterwards.
                     sink_WregWriteBit(RxCtrlRegAddr, reg_rxte_r0p_mask_bit, reg_rxte_r0p_mask_bit);
                     sink_WregWriteBit(RxCtrlRegAddr, reg_rxte_1_4_en_bit, reg_rxte_1_4_en_bit);
                     sink_WregWriteBit(ext_source_inter_board_addr, sink_init_done | source_test_done | repeater_ready_bit | second_auth_done | source_require_hpd, 0);
@@ -619,7 +619,7 @@ namespace HDCP1xBasic
             lv_PRESENT_HDCP1_X = 0;
 
             lv_smng_parallel = 0;
-            // The stream count of 16 matches the length of the array allocated on the line above.
+            // The stream count of 16 matches the length of the array allocated below.
             lv_sm_k = 1; //sm_k not Need duplicate checking in this Test Code Lv_smng:64b
             lv_sm_STREAM_ID_TYPE_pack = new byte[16];
             lv_sm_STREAM_ID_TYPE_cnt = 16;

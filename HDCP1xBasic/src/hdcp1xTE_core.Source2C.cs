@@ -524,7 +524,7 @@ namespace HDCP1xBasic
 
                                     // V' is compared only once. The result of array_diff becomes
                                     // status, and a nonzero status restarts the whole
-                                    // authentication at line 484.
+                                    // authentication.
                                     break;
 
                                 }
@@ -567,12 +567,12 @@ namespace HDCP1xBasic
                         uint ri_check_cnt = 0;
 
                         // Ri is checked about every 101 loop passes while the cable stays
-                        // connected. A disconnect or a failed Ri check drops to the break at 525,
+                        // connected. A disconnect or a failed Ri check drops to the break below,
                         // and the outer loop then re-authenticates.
                         while (check_hdmi_connected(source) == 1)
                         {
                             // After 20 s of clean link checks the run is treated as finished (see
-                            // line 524).
+                            // the returns below).
                             if ((get_time_ms(source, REAL_TIME_ADDR) - time_count) > 20000)
                             {
                                 status = Error_time_check;
@@ -861,7 +861,7 @@ namespace HDCP1xBasic
             An = (((ulong)TxAn[7] << 56) + ((ulong)TxAn[6] << 48) + ((ulong)TxAn[5] << 40) + ((ulong)TxAn[4] << 32) +
                     ((ulong)TxAn[3] << 24) + ((ulong)TxAn[2] << 16) + ((ulong)TxAn[1] << 8) + ((ulong)TxAn[0]));
 
-            // An is built before HDCP is disabled, and the same value is written at line 785.
+            // An is built before HDCP is disabled, and the same value is written after the Bksv read.
             Sub_RepStopWatch = Stopwatch.StartNew();
 
             status = hdcp_disable(source);
