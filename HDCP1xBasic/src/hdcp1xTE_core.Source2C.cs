@@ -486,7 +486,7 @@ namespace HDCP1xBasic
                                     // input. Its return status is not checked.
                                     FXintf.HDCPAuthenticationCal(Km, bRepeater, An, ref R1, ref R0, ref M0);
 
-                                    byte[] tempxx = new byte[20];
+                                    byte[] V = new byte[20];
 
                                     // The SHA-1 input is the KSV list at 5 bytes per device, then
                                     // two bstatus bytes (low byte first), then eight M0 bytes
@@ -503,7 +503,7 @@ namespace HDCP1xBasic
                                         M0 >>= 8;
                                     }
 
-                                    FXintf.Sha1Cal(tmp, (uint)(KSV_Count * 5 + 2 + 8), ref tempxx);
+                                    FXintf.Sha1Cal(tmp, (uint)(KSV_Count * 5 + 2 + 8), ref V);
 
                                     
                                     //Revert Endian
@@ -514,13 +514,13 @@ namespace HDCP1xBasic
                                         // the compare with the sink's V'.
                                         for (int j = 0; j < 2; j++)
                                         {
-                                            byte temp = tempxx[(4 * i) + j];
-                                            tempxx[(4 * i) + j] = tempxx[(4 * i) + 3 - j];
-                                            tempxx[(4 * i) + 3 - j] = temp;
+                                            byte temp = V[(4 * i) + j];
+                                            V[(4 * i) + j] = V[(4 * i) + 3 - j];
+                                            V[(4 * i) + 3 - j] = temp;
                                         }
                                     }
 
-                                    status = FXintf.array_diff(VpFromSink, 20, tempxx, 20);
+                                    status = FXintf.array_diff(VpFromSink, 20, V, 20);
 
                                     // V' is compared only once. The result of array_diff becomes
                                     // status, and a nonzero status restarts the whole
