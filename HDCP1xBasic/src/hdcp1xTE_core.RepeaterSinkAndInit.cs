@@ -522,7 +522,7 @@ namespace HDCP1xBasic
 
             // Test flags are reset before the RISC cores restart, so the cores come up with clean
             // state.
-            test_purpose_vaiable_init();
+            test_purpose_variable_init();
 
             // For each engine the message header is cleared, then the RISC is held in reset and
             // released. The source goes first, then the sink.
@@ -593,7 +593,7 @@ namespace HDCP1xBasic
             return 0;
         }
 
-        public uint test_purpose_vaiable_init()
+        public uint test_purpose_variable_init()
         {
 
             lv_cur_RxID = 0;

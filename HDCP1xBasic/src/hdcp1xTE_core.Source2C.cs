@@ -361,7 +361,7 @@ namespace HDCP1xBasic
             FXintf.ddc_abort();
             FXintf.clear_ddc_fifo();
 
-            test_purpose_vaiable_init();
+            test_purpose_variable_init();
 
             Sub_RepStopWatch = Stopwatch.StartNew();
             while (true)

@@ -237,7 +237,7 @@ namespace HDCP2xBasic
             if (g_verbose != 0)
                 print_log(String.Format("{1,-4}{0}\r\n", MethodBase.GetCurrentMethod().Name, ""));
 
-            test_purpose_vaiable_init();
+            test_purpose_variable_init();
 
             // Each side is disabled and its header cleared before the RISC is pulsed through
             // reset, source first and then sink. The sink's REAUTH_REQ is cleared last.
@@ -271,7 +271,7 @@ namespace HDCP2xBasic
             }
             return 0;
         }
-        public uint test_purpose_vaiable_init()
+        public uint test_purpose_variable_init()
         {
             lv_cur_RxID = 0;
             lv_pre_RxID = 0;
