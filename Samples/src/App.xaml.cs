@@ -129,8 +129,8 @@ namespace Samples
                     ProSelect proselect = new ProSelect();
                     Application.Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
                     proselect.ShowDialog();
-                    uint nProSelect = proselect.GetSeletedVal();
-                    bool HDCP23Only = proselect.GetSeletedHDCP23();
+                    uint nProSelect = proselect.GetSelectedVal();
+                    bool HDCP23Only = proselect.GetSelectedHDCP23();
                     if (((nHDCPOption & 0x20000) > 0) && ((nHDCPOption & 0x200) > 0))
                     {
                         nHDCPOption = nHDCPOption | 0x80;

@@ -13,12 +13,12 @@ namespace Samples
         }
 
         // 0x40000000: HDCP 2.x products, 0x20000000: HDCP 1.4 products.
-        public uint GetSeletedVal()
+        public uint GetSelectedVal()
         {
             return HDCP2x.IsChecked == true ? 0x40000000u : 0x20000000u;
         }
 
-        public bool GetSeletedHDCP23()
+        public bool GetSelectedHDCP23()
         {
             return HDCP23Only.IsChecked == true;
         }
